@@ -1,0 +1,22 @@
+using UnityEngine;
+
+/// <summary>
+/// Passes lifecycle calls straight to Base.
+/// </summary>
+public class WhereInTheWorldDragDropContainer : Base
+{
+	public override void Awake()
+	{
+		base.Awake();
+	}
+	
+	public override void OnDestroy()
+	{
+		base.OnDestroy();
+	}
+	
+	public override void Start()
+	{
+		base.Start();
+	}
+}

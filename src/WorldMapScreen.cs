@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class WorldMapScreen : BaseGameScreen {
+	public override void Awake() {
+		base.Awake();
+		
+		// Scene nodes destroyed when this screen shuts down.
+		m_nodesToDestroyOnShutdown.Add("_grid");
+		m_nodesToDestroyOnShutdown.Add("WorldMapRoot");
+	}
+
+	public override void OnDestroy()
+	{
+		base.OnDestroy();
+	}
+
+	public override void Start() {
+		base.Start();
+	}
+}
