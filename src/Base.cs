@@ -22,6 +22,7 @@ public partial class Base : MonoBehaviour
     public virtual void Awake()
     {
         transform = base.transform;
+        CaptureDefaultPose();
     }
 
     public virtual void OnDestroy()

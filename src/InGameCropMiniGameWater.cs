@@ -135,7 +135,7 @@ public class InGameCropMiniGameWater : Base
                         m_timeSinceLastParticle = 0.5f;
                         // The water-quantity effect is shown only when the field is not in the
                         // low-warning state and its gauge is above half.
-                        if ((m_currentWorldObject.GetWaterWarningLevel() != WorldObject.WarningGaugeLevel.Low)
+                        if ((m_currentWorldObject.GetWaterWarningLevel() != WorldObject.WarningLevel.None)
                             && (m_currentWorldObject.GetWaterGaugeValue() > 0.5f))
                         {
                             InGameRoot.Instance.m_resourceEffectManager.StartEffectFromWorldPosition(m_waterFromWorldSpacePosition, WorldResources.ResourceType.Environment_WaterQuantity, -1, false);

@@ -165,7 +165,7 @@ public class InGameCropSelectWindow : Window
 			WorldObjectGroup[] groups = (WorldObjectGroup[]) GameObject.FindObjectsOfType(typeof(WorldObjectGroup));
 			foreach(WorldObjectGroup group in groups)
 			{
-				if(group.CurrentState != WorldObjectGroup.State.Inactive)
+				if(group.CurrentState != WorldObjectGroup.State.Idle)
 					count++;
 			}
 
@@ -290,7 +290,7 @@ public class InGameCropSelectWindow : Window
 			FlipToNextPage();
 			
 			
-			TutorialData data = StorageManager.Instance.GetTutorialData();
+			StorageManager.TutorialData data = StorageManager.Instance.GetTutorialData();
 			if (data.GetSeenTutorial(InGameTutorialManager.TutorialType.Tutorial04_SelectNutrients.ToString()) == false)
 			{
 				if (InGameRoot.Instance.m_tutorialManager.IsTutorialActive == false)

@@ -30,7 +30,7 @@ public class InGameRoot : Base
 	
 	public InGameTutorialManager m_tutorialManager;
 	
-	public BarrelDiagram2D m_barrelDiagram2D;	
+	public ResultsBarrelDiagram2D m_barrelDiagram2D;	
 	public ResourceEffectManager m_resourceEffectManager;
 	
 	public InGameRainWindow m_rainWindow;

@@ -343,7 +343,7 @@ public class InGameTutorialManager : Base
 
     private bool HasSeenTutorial(TutorialType tutorialType)
     {
-        TutorialData tutorialData = StorageManager.Instance.GetTutorialData();
+        StorageManager.TutorialData tutorialData = StorageManager.Instance.GetTutorialData();
         // The lookup key is the enum member name and must match the key written in Tutorial.End.
         string tutorialString = tutorialType.ToString();
         bool seenTutorial = tutorialData.GetSeenTutorial(tutorialString);
@@ -368,7 +368,7 @@ public class InGameTutorialManager : Base
         return(null);
     }
 
-    public bool StartTutorial(TutorialType tutorialType, GameObject tutorialGameObject)
+    public bool StartTutorial(TutorialType tutorialType, GameObject tutorialGameObject = null)
     {
         // A tutorial already marked seen never starts again, and the call returns false.
         bool seenTutorial = HasSeenTutorial(tutorialType);
@@ -424,7 +424,7 @@ public class InGameTutorialManager : Base
             }
         }
 
-        this.FocusNode = null;
+        FocusNode = null;
 
         if (m_currentTutorial != null)
         {
@@ -1319,7 +1319,7 @@ public class InGameTutorialManager : Base
                     {
                         // Any of these three states counts as the plot being cleared after the
                         // harvest.
-                        if ((InGameWorldLocation.Instance.m_tutorialCropGroup01.CurrentState == WorldObjectGroup.State.NotGrowingCrops) ||
+                        if ((InGameWorldLocation.Instance.m_tutorialCropGroup01.CurrentState == WorldObjectGroup.State.Idle) ||
                             (InGameWorldLocation.Instance.m_tutorialCropGroup01.CurrentState == WorldObjectGroup.State.FinishedGrowingCrops) ||
                             (InGameWorldLocation.Instance.m_tutorialCropGroup01.CurrentState == WorldObjectGroup.State.RemovingCrops))
                         {
@@ -1618,7 +1618,7 @@ public class InGameTutorialManager : Base
 
                 if (worldObjectGroup != null)
                 {
-                    if (worldObjectGroup.GetWaterWarningLevel() == WorldObjectGroup.Warning.None)
+                    if (worldObjectGroup.GetWaterWarningLevel() == WorldObject.WarningLevel.None)
                     {
                         endTutorial = true;
                     }
@@ -1708,7 +1708,7 @@ public class InGameTutorialManager : Base
                         // Ending early on a cleared warning needs at least 5 of the 10 seconds to
                         // have passed. This keeps the message on screen for a minimum of 5 seconds
                         // even if the player fixes the water straight away.
-                        if ((worldObjectGroup.GetWaterWarningLevel() == WorldObjectGroup.Warning.None) &&
+                        if ((worldObjectGroup.GetWaterWarningLevel() == WorldObject.WarningLevel.None) &&
                             (m_timer <= 5.0f))
                         {
                             endTutorial = true;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HatchFramework;
 
 public class InGameWeatherManager : Base
 {

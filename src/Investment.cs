@@ -548,7 +548,7 @@ public class Investment : Base
 	/************************************************************************************/
 	public float CalculateRecommendationScore()
 	{
-		BarrelDiagram2D 	barrelDiagram2D = InGameRoot.Instance.m_barrelDiagram2D;
+		ResultsBarrelDiagram2D 	barrelDiagram2D = InGameRoot.Instance.m_barrelDiagram2D;
 		WorldResources		worldResources = InGameWorld.Instance.m_worldResources;
 		
 		// Score sums, over active barrel staves only, the current shortfall plus the gain from

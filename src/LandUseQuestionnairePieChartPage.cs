@@ -115,7 +115,7 @@ public class LandUseQuestionnairePieChartPage : LandUseQuestionnairePage
 
         LandUseRoot.Instance.m_interface.m_bottomToolBar.Text = m_bottomToolbarText;
         // The slider widget toolbar is only used while adjusting; every other state shows text.
-        LandUseRoot.Instance.m_interface.m_bottomToolBar.Mode = (m_state == State.Adjust) ? LandUseBottomToolBar.ModeType.SkeinWidget : LandUseBottomToolBar.ModeType.Text;
+        LandUseRoot.Instance.m_interface.m_bottomToolBar.Mode = (m_state == State.Adjust) ? LandUseBottomToolBar.ModeType.Sliders : LandUseBottomToolBar.ModeType.Text;
     }
 
     public void Update()

@@ -222,7 +222,7 @@ public class PieChart : Base
 	/// Takes the other chart's current animated values as targets. This chart needs at least as
 	/// many slices as the source, and colors, if given, needs one entry per source slice.
 	/// </summary>
-	public void SetFromPieChart(PieChart fromPieChart, Color32[] colors)
+	public void SetFromPieChart(PieChart fromPieChart, Color32[] colors = null)
 	{
 		for (int i = 0; i < fromPieChart.m_slices.Length; i++)
 		{
@@ -236,7 +236,7 @@ public class PieChart : Base
 	/// <summary>
 	/// values, and colors if given, need at least one entry per slice.
 	/// </summary>
-	public void SetFromPieChartValues(float[] values, Color32[] colors)
+	public void SetFromPieChartValues(float[] values, Color32[] colors = null)
 	{
 		for (int i = 0; i < m_slices.Length; i++)
 		{

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Group.Modules.Common;
-using Group.Modules.Common.Localization;
-using Group.Modules.Common.DesignPatterns.ObjectFactory;
 using UnityEngine;
 
 /// <summary>
@@ -913,6 +910,13 @@ public class ResultsBarrelDiagram2D : Base
         {
             UpdateBarrel(0f);
         }
+    }
+
+    // In game: the running stage's maxima, eased over the last animation time.
+    public void SetFromWorldResources(WorldResources worldResources)
+    {
+        m_stageAsset = InGameRoot.Instance.m_stageAsset;
+        SetFromWorldResources(worldResources, false, m_animationTime);
     }
 
     /// <summary>

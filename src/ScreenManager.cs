@@ -532,10 +532,10 @@ public class ScreenManager : Base
         m_fadeCamera.gameObject.SetActive(true);
 
 		// tween alpha of foreground to transparent
-		HOTween.To(m_foregroundFadePanel, 0.5f, new TweenParms().Prop("alpha", 0f).UpdateType(UpdateType.Update));
+		HOTween.To(m_foregroundFadePanel, 0.5f, new TweenParms().Prop("alpha", 0f).UpdateType(UpdateType.TimeScaleIndependentUpdate));
 
 		// tween alpha of background fade panel to transparent
-        HOTween.To(m_backgroundFadePanel, 0.5f, new TweenParms().Prop("alpha", 0f).UpdateType(UpdateType.Update));
+        HOTween.To(m_backgroundFadePanel, 0.5f, new TweenParms().Prop("alpha", 0f).UpdateType(UpdateType.TimeScaleIndependentUpdate));
 
 		// bring back input manager
 		InputManager.Instance.IsEnabled = true;
@@ -552,10 +552,10 @@ public class ScreenManager : Base
         m_fadeCamera.gameObject.SetActive(true);
 
 		// tween alpha of foreground to opaque
-		HOTween.To(m_foregroundFadePanel, 0.5f, new TweenParms().Prop("alpha", 1f).UpdateType(UpdateType.Update));
+		HOTween.To(m_foregroundFadePanel, 0.5f, new TweenParms().Prop("alpha", 1f).UpdateType(UpdateType.TimeScaleIndependentUpdate));
 
 		// tween alpha of background fade panel to opaque
-        HOTween.To(m_backgroundFadePanel, 0.5f, new TweenParms().Prop("alpha", 1f).UpdateType(UpdateType.Update));
+        HOTween.To(m_backgroundFadePanel, 0.5f, new TweenParms().Prop("alpha", 1f).UpdateType(UpdateType.TimeScaleIndependentUpdate));
 
 		// disable input manager on fade out
 		InputManager.Instance.IsEnabled = false;

@@ -278,7 +278,7 @@ public class WhereInTheWorldLandUseTemplate : WhereInTheWorldQuestionTemplate
             NGUITools.SetActive(m_guessButton.gameObject, false);
         }
 
-        if (m_landUseQuestion.m_pieChartType == PieChartType.IceWaterLand)
+        if (m_landUseQuestion.m_pieChartType == WhereInTheWorldQuestionLandUse.PieChartType.LandIceWater)
         {
             m_yourPieChart = m_iceWaterLandYourPieChart;
             m_yourPieChartSmall = m_iceWaterLandYourPieChartSmall;

@@ -1,0 +1,9 @@
+// Stand-in for NGUI's UIDrawCall: nothing is drawn, so there are no inactive draw calls to release.
+using UnityEngine;
+
+public class UIDrawCall : MonoBehaviour
+{
+	public static void ReleaseInactive()
+	{
+	}
+}
