@@ -38,4 +38,80 @@ public class BootTests : EngineTest
 		Assert.Equal(ScreenManager.ScreenType.Login, ScreenManager.Instance.CurrentScreenType);
 		Assert.False(StorageManager.Instance.GetUserData().m_isLoggedIn);
 	}
+
+	[Fact]
+	public void PauseStackNestsClampsAndForceResumes()
+	{
+		Boot();
+		Game.PauseGame();
+		Game.PauseGame();
+		Game.ResumeGame();
+		EngineLoop.Frame();
+		Assert.True(Time.timeScale < 0.001f);
+		Game.ResumeGame();
+		Game.ResumeGame();
+		EngineLoop.Frame();
+		Assert.Equal(1f, Time.timeScale);
+		Game.PauseGame();
+		EngineLoop.Frame();
+		Assert.True(Time.timeScale < 0.001f);
+		Game.PauseGame();
+		Game.ForceResumeGame();
+		EngineLoop.Frame();
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void AudioPauseStackNestsClampsAndForceResumes()
+	{
+		Boot();
+		Game.ResumeAudio();
+		Game.PauseAudio();
+		EngineLoop.Frame();
+		Assert.True(AudioListener.pause);
+		Game.PauseAudio();
+		Game.ResumeAudio();
+		EngineLoop.Frame();
+		Assert.True(AudioListener.pause);
+		Game.ForceResumeAudio();
+		EngineLoop.Frame();
+		Assert.False(AudioListener.pause);
+	}
+
+	[Fact]
+	public void ScreenChangeFadesOutAndInAndRefusesLoadingAndTheCurrentScreen()
+	{
+		Boot();
+		ScreenManager screens = ScreenManager.Instance;
+		RunUntil(() => screens.m_backgroundFadePanel.alpha == 0f);
+		screens.LoadAndChangeScreen(ScreenManager.ScreenType.Login);
+		screens.LoadAndChangeScreen(ScreenManager.ScreenType.Loading);
+		Assert.Equal(ScreenManager.ScreenType.None, screens.NextScreenType);
+
+		screens.LoadAndChangeScreen(ScreenManager.ScreenType.Waiting);
+		Assert.Equal(ScreenManager.ScreenType.Loading, screens.NextScreenType);
+		RunUntil(() => screens.m_backgroundFadePanel.alpha > 0f);
+		Assert.True(Time.timeScale < 0.001f);
+		Assert.True(screens.m_backgroundFadePanel.alpha < 1f);
+		RunUntil(() => screens.CurrentScreenType == ScreenManager.ScreenType.Waiting);
+		RunUntil(() => screens.m_backgroundFadePanel.alpha == 0f);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void UserDataSurvivesASaveAndANewStart()
+	{
+		Boot();
+		StorageManager.UserData user = StorageManager.Instance.GetUserData();
+		user.m_firstName = "Ada";
+		user.m_teacherUid = "AB12";
+		user.m_isLoggedIn = true;
+		StorageManager.Instance.Serialize();
+
+		EngineLoop.Reset();
+		Boot();
+		Assert.Equal(ScreenManager.ScreenType.Landing, ScreenManager.Instance.CurrentScreenType);
+		Assert.Equal("Ada", StorageManager.Instance.GetUserData().m_firstName);
+		Assert.Equal("AB12", StorageManager.Instance.GetUserData().m_teacherUid);
+	}
 }

@@ -67,6 +67,8 @@ namespace UnityEngine
 			QuitRequested = false;
 			Time.ResetClock();
 			PlayerPrefs.DeleteAll();
+			AudioListener.pause = false;
+			AudioListener.volume = 1f;
 		}
 
 		static List<MonoBehaviour> Behaviours()
@@ -128,12 +130,14 @@ namespace UnityEngine
 			return true;
 		}
 
+		// As in Unity, messages reach disabled components too, but not inactive objects.
 		internal static bool Send(GameObject g, string name, object arg)
 		{
 			bool any = false;
-			foreach (Component c in g.m_components.ToArray())
-				if (!c.m_destroyed && (!(c is Behaviour) || ((Behaviour)c).enabled || name.StartsWith("On")))
-					any |= Invoke(c, name, arg, true);
+			if (g.activeInHierarchy)
+				foreach (Component c in g.m_components.ToArray())
+					if (!c.m_destroyed)
+						any |= Invoke(c, name, arg, true);
 			return any;
 		}
 
