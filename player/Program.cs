@@ -56,9 +56,14 @@ public static class FirstScene
 		audioManager.m_defaultButtonAudioClip = new AudioClip { name = "ButtonClick" };
 		audioManager.m_defaultTutorialWindowAudioClip = new AudioClip { name = "TutorialWindow" };
 
+		GameObject reports = new GameObject("ReportManager");
+		reports.SetActive(false);
+		reports.AddComponent<ReportManager>();
+
 		game.SetActive(true);
 		screens.SetActive(true);
 		audio.SetActive(true);
+		reports.SetActive(true);
 	}
 
 	static GameObject Child(GameObject parent, string name)

@@ -58,9 +58,10 @@ public static class CodeGenerator
 		for (int i = 0; i < code.Length; i++)
 		{
 			int index = ALPHABET.IndexOf(code[i]);
+			// No typed code ends in a NUL, so a code with a foreign character never checks out.
 			if (index < 0)
 			{
-				return '!';
+				return '\0';
 			}
 			sum += (i + 1) * index;
 		}

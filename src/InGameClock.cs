@@ -108,7 +108,8 @@ public class InGameClock : Base
         switch(m_state)
         {
             case State.Active :
-                m_currentTimeInSeconds += Time.deltaTime;
+                // Counts world time, so the clock stops while the world is paused (intro pages, menus).
+                m_currentTimeInSeconds += Time.deltaTime * InGameWorld.TimeScale;
                 if(m_currentTimeInSeconds > m_totalTimeInSeconds)
                 {
                     m_currentTimeInSeconds = m_totalTimeInSeconds;

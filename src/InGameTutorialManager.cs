@@ -193,7 +193,8 @@ public class InGameTutorialManager : Base
 
             StartNextStage();
 
-            return (true);
+            // A stage that fails to start ends the tutorial, which clears the current stage.
+            return (m_currentStage != null);
         }
 
         /// <summary>

@@ -417,6 +417,12 @@ public class Investment : Base
 	
 	public void SetupMaterials()
 	{
+		// Unpurchased investments show the pre-purchase (ghosted) look, purchased ones their own.
+		Renderer foundRenderer = this.gameObject.GetComponentInChildren<Renderer>();
+		if ( foundRenderer != null && m_prePurchasedMaterials != null )
+		{
+			foundRenderer.materials = m_isPurchased ? m_purchasedMaterials : m_prePurchasedMaterials;
+		}
 	}
 	
 	/************************************************************************************/

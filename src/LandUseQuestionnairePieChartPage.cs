@@ -191,6 +191,8 @@ public class LandUseQuestionnairePieChartPage : LandUseQuestionnairePage
         m_actualPieChartStats.Setup(m_actualOrProjectedTitle, m_actualPieChartValues);
 
         m_yourPieChart.HideSliders(0.0f);
+        // Frozen at the guess, since the next pie page resets the shared sliders.
+        m_yourPieChart.UseValuesFromSliders = false;
 
         LandUseRoot.Instance.m_interface.m_bottomToolBar.Mode = LandUseBottomToolBar.ModeType.Text;
     }

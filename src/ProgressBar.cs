@@ -17,6 +17,7 @@ public class ProgressBar : Base
 	float m_value = 0.0f;
 	float m_renderValue = 0.0f;
 	float m_renderVelocity = 0.0f;
+	bool m_snapped = false;
 
 	float m_barMinLength = 0.0f;
 	float m_barLength = 0.0f;
@@ -73,9 +74,10 @@ public class ProgressBar : Base
 		// + 90 = 110.
 		float renderValue = Mathf.SmoothDamp(m_renderValue, m_value, ref m_renderVelocity, 1.0f);
 		
-		if (m_renderValue != renderValue)
+		if (m_renderValue != renderValue || m_snapped)
 		{
 			m_renderValue = renderValue;
+			m_snapped = false;
 
 			if (m_orientationType == OrientationType.Horizontal)
 			{
@@ -102,6 +104,8 @@ public class ProgressBar : Base
 		if (snap)
 		{
 			m_renderValue = m_value;
+			// Update resizes only on a change, so it is told to draw the snapped value.
+			m_snapped = true;
 		}
 	}
 

@@ -107,8 +107,8 @@ public class ReportManager : Base
 
 		StorageManager.ReportData reportData = StorageManager.Instance.GetReportData();
 
-		// Priority order is Notes, Sustainability, WhereInTheWorld, then WhosWho; only the first
-		// ready report is sent per pass.
+		// Priority order is Notes, Sustainability, WhereInTheWorld, WhosWho, then LandUse; only the
+		// first ready report is sent per pass.
 		if (reportData.m_notesReportData.m_isComplete && (!reportData.m_notesReportData.m_didSendReport || m_didSendNotesReport))
 		{
 			readyReportPage = PDFReportGenerator.ReportPage.Notes;
@@ -124,6 +124,10 @@ public class ReportManager : Base
 		else if (reportData.m_whosWhoReportData.m_isComplete && (!reportData.m_whosWhoReportData.m_didSendReport || m_didSendWhosWhoReport))
 		{
 			readyReportPage = PDFReportGenerator.ReportPage.WhosWho;
+		}
+		else if (reportData.m_landUseReportData.m_isComplete && !reportData.m_landUseReportData.m_didSendReport)
+		{
+			readyReportPage = PDFReportGenerator.ReportPage.LandUse;
 		}
 
 		if (readyReportPage != PDFReportGenerator.ReportPage.None)

@@ -221,9 +221,10 @@ public class StorageManager : Base
         public Dictionary<string, WorldResourcesData> m_worldResourcesData = new Dictionary<string, WorldResourcesData>();
         public Dictionary<string, InvestmentRippleEffectData> m_investmentRippleEffectData = new Dictionary<string, InvestmentRippleEffectData>();
         /// <summary>
-        /// The dictionary is keyed by an object, not a string. Json.NET writes dictionary keys as
-        /// strings, so this map may not round-trip through the save file as is.
+        /// The dictionary is keyed by an object, not a string, so it cannot round-trip through the
+        /// save file; it lives in memory only, from the stage's sales to the results screen.
         /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
         public Dictionary<Market.MarketContactInfo, MarketContactInfoData> m_marketContacts = new Dictionary<Market.MarketContactInfo, MarketContactInfoData>();
         
         public List<string> m_completedFourRForCropType = new List<string>();

@@ -198,6 +198,12 @@ public class TeacherRemoteContainer : Base
 		{
 			Debug.Log("Failed to parse xml file config file!  Exception:" + e.ToString());
 		}
+		
+		// The config can arrive after the room was chosen: rebuild the menu that is showing.
+		if (m_currentMode != ContainerMode.None)
+		{
+			CreateInterface();
+		}
 	}
 	
 	/// <summary>

@@ -46,7 +46,11 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject))
 				return EngineLoop.Objects.Where(g => g.activeInHierarchy).ToArray();
-			return EngineLoop.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_components).Where(c => type.IsInstanceOfType(c) && !c.m_destroyed).ToArray();
+			Component[] found = EngineLoop.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_components).Where(c => type.IsInstanceOfType(c) && !c.m_destroyed).ToArray();
+			// An array of the asked type, as the engine returns, so callers may cast it.
+			Object[] typed = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return typed;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }

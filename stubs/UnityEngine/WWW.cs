@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction, IDisposable
+	public partial class WWW : CustomYieldInstruction, IDisposable
 	{
 		static readonly HttpClient s_client = new HttpClient();
 		readonly Task m_task;
@@ -62,6 +62,8 @@ namespace UnityEngine
 			string file = path.StartsWith("file://") ? path.Substring(7) : path;
 			if (File.Exists(file))
 				bytes = File.ReadAllBytes(file);
+			else if (Directory.Exists(file))
+				bytes = new byte[0]; // an asset bundle (AssetBundle.cs)
 			else
 			{
 				error = "Couldn't open file " + file;
