@@ -1,5 +1,5 @@
 // Stand-in for the Unity player loop: keeps the live objects, delivers Unity's messages by name
-// (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, ...), steps coroutines once a
+// (Awake, OnEnable, Start, Update, LateUpdate, OnGUI, OnDisable, OnDestroy, ...), steps coroutines once a
 // frame and advances Time by a fixed step. The player and the tests drive it; nothing is rendered.
 using System;
 using System.Collections;
@@ -19,7 +19,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 
-		// Runs one frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines, destroys.
+		// Runs one frame: Start, Update, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, destroys.
 		public static void Frame()
 		{
 			Time.Advance(FrameTime);
@@ -37,6 +37,9 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in Behaviours())
 				if (b.m_started && b.isActiveAndEnabled)
 					Invoke(b, "LateUpdate", null, false);
+			foreach (MonoBehaviour b in Behaviours())
+				if (b.m_started && b.isActiveAndEnabled)
+					Invoke(b, "OnGUI", null, false);
 			StepCoroutines(true);
 			for (int i = 0; i < s_destroyQueue.Count; i++)
 				if (s_destroyQueue[i].Value <= Time.time)
