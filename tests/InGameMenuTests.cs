@@ -22,7 +22,7 @@ public class InGameMenuTests : EngineTest
 
 	// The running stage with the menu parts the scene wires beyond the farm: the plot menu's water
 	// and soil groups, buttons with colliders, the three nutrient buttons of crop select's page 2.
-	static FarmScene Farm(Global.RotundaLocation location = Global.RotundaLocation.Kenya, int stage = 0, Action<FarmScene> more = null)
+	internal static FarmScene Farm(Global.RotundaLocation location = Global.RotundaLocation.Kenya, int stage = 0, Action<FarmScene> more = null)
 	{
 		FarmScene farm = FarmScene.Build(location, stage);
 		if (more != null)
@@ -54,14 +54,14 @@ public class InGameMenuTests : EngineTest
 	}
 
 	// What the scene's button does: sends its handler, with the button, to the window.
-	static void Press(Component window, string handler, Component button = null)
+	internal static void Press(Component window, string handler, Component button = null)
 	{
 		window.gameObject.SendMessage(handler, button == null ? null : button.gameObject);
 		EngineLoop.Frame();
 	}
 
 	// Plants the plot through its menu and crop select, with no nutrients.
-	static void Plant(FarmScene farm, int cell)
+	internal static void Plant(FarmScene farm, int cell)
 	{
 		Press(farm.Group.CropMenu, "PlantCropClicked", farm.Group.CropMenu.m_plantButton);
 		InGameCropSelectWindow select = farm.Root.m_cropSelectWindow;
@@ -72,7 +72,7 @@ public class InGameMenuTests : EngineTest
 	}
 
 	// One finger on the screen, as InputManager reads it; null lifts it.
-	static void Touch(Vector2? at, TouchPhase phase = TouchPhase.Began)
+	internal static void Touch(Vector2? at, TouchPhase phase = TouchPhase.Began)
 	{
 		Input.touchList.Clear();
 		if (at != null)
@@ -80,9 +80,9 @@ public class InGameMenuTests : EngineTest
 		EngineLoop.Frame();
 	}
 
-	static readonly Vector2 Centre = new Vector2(Screen.width / 2, Screen.height / 2);
+	internal static readonly Vector2 Centre = new Vector2(Screen.width / 2, Screen.height / 2);
 
-	static float Money { get { return InGameWorld.Instance.m_worldResources.GetValue(WorldResources.ResourceType.Economic_Profit); } }
+	internal static float Money { get { return InGameWorld.Instance.m_worldResources.GetValue(WorldResources.ResourceType.Economic_Profit); } }
 
 	[Fact]
 	public void PlotMenuFollowsItsPlotAndItsButtonsAct()
@@ -228,7 +228,7 @@ public class InGameMenuTests : EngineTest
 	}
 
 	// A row of effect bubbles as the scene wires them: each with its root and sprites.
-	static T[] Icons<T>(Component owner, int count) where T : new()
+	internal static T[] Icons<T>(Component owner, int count) where T : new()
 	{
 		T[] icons = new T[count];
 		for (int i = 0; i < count; ++i)
