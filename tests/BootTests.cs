@@ -114,4 +114,26 @@ public class BootTests : EngineTest
 		Assert.Equal("Ada", StorageManager.Instance.GetUserData().m_firstName);
 		Assert.Equal("AB12", StorageManager.Instance.GetUserData().m_teacherUid);
 	}
+
+	// The banner's sequence: fade in, hold, fade out and hide; a new message restarts it.
+	[Fact]
+	public void StatusBarFadesInHoldsFadesOutAndANewMessageRestartsIt()
+	{
+		Boot();
+		ScreenManager screens = ScreenManager.Instance;
+		screens.ShowStatusBar("Report Sent", ScreenManager.StatusBarType.Info, 2f);
+		Assert.Equal("Report Sent", screens.m_statusBarLabel.text);
+		Assert.True(screens.m_statusBarPanel.gameObject.activeSelf);
+		EngineLoop.Run(1f);
+		Assert.Equal(1f, screens.m_statusBarPanel.alpha);
+
+		screens.ShowStatusBar("Failed to send report! : 404", ScreenManager.StatusBarType.Error, 2f);
+		Assert.Equal(new Color32(176, 0, 0, 255), (Color32)screens.m_statusBarBackground.color);
+		EngineLoop.Run(2.4f);
+		Assert.Equal(1f, screens.m_statusBarPanel.alpha);
+		Assert.True(screens.m_statusBarPanel.gameObject.activeSelf);
+		EngineLoop.Run(0.8f);
+		Assert.Equal(0f, screens.m_statusBarPanel.alpha);
+		Assert.False(screens.m_statusBarPanel.gameObject.activeSelf);
+	}
 }
