@@ -1,33 +1,21 @@
-// Stand-in for Unity's legacy networking (Network, NetworkView, NetworkPlayer, [RPC]): real TCP on
-// the loopback, one text line per RPC ("name base64(utf8 argument)"); every RPC carries one string.
-//
-// Peers. Unity's Network is static: one peer per process. Tests need a display (server) and a remote
-// (client) in one process, so Network keeps several peers, numbered, and Network.localPeer (not
-// Unity's; default 0, so a program with one peer never touches it) picks the peer that the static
-// members (peerType, isServer, InitializeServer, Connect, ...) and the Bonjour stand-in speak for.
-// A NetworkView belongs to the peer that was localPeer when the view was created.
-// - Messages for a peer (OnServerInitialized, OnPlayerConnected(NetworkPlayer),
-//   OnPlayerDisconnected(NetworkPlayer), OnConnectedToServer, OnFailedToConnect(NetworkConnectionError),
-//   OnDisconnectedFromServer(NetworkDisconnection), and Bonjour's) go, as SendMessage does, to every
-//   active GameObject except those holding another peer's NetworkView.
-// - RPCs go to the components on the objects of the receiving peer's NetworkViews: the method is found
-//   by name, public or private, and called with (string, NetworkMessageInfo{sender}).
-// - While a peer's message or RPC runs, localPeer is that peer.
-//
-// Frames. Socket threads queue what arrives; a hidden runner (GameObject "NetworkRunner", made on first
-// use) delivers the queue on the main thread in its Update. Before that it waits (at most 1 s) until
-// the connections whose two ends are both in this process have nothing in flight, so what one peer of
-// this process sends reaches the other in a known frame. Destroying the runner (EngineLoop.Reset)
-// closes every socket and forgets every peer.
-//
-// Identity. The server is player 0 ("127.0.0.1"); each connection the server accepts gets the next
-// index and the ipAddress "127.0.0.1:<client's port>", unique per connection. RPCMode.Server (and a
-// client's Others) goes to the server; a server's Others goes to every client; RPC(name, player) goes
-// to that player's connection and is dropped if there is none (a default NetworkPlayer, say).
-// Connect reaches loopback addresses only; any other ends in OnFailedToConnect.
+// Stand-in for Unity's legacy networking (Network, NetworkView, NetworkPlayer, [RPC]): one peer per
+// process, a server or a client, on loopback TCP; one text line per RPC ("name base64(utf8 argument)");
+// every RPC carries one string.
+// - Messages (OnServerInitialized, OnPlayerConnected(NetworkPlayer), OnPlayerDisconnected(NetworkPlayer),
+//   OnConnectedToServer, OnFailedToConnect(NetworkConnectionError),
+//   OnDisconnectedFromServer(NetworkDisconnection)) go to every active GameObject.
+// - RPCs go to the components on the objects holding a NetworkView: the method is found by name,
+//   public or private, and called with (string, NetworkMessageInfo{sender}).
+// - Socket threads queue what arrives; a hidden runner (GameObject "NetworkRunner", made on first use)
+//   delivers the queue on the main thread in its Update. Destroying it (EngineLoop.Reset) closes every
+//   socket.
+// - The server is player 0 ("127.0.0.1"); each connection it accepts gets the next index and the
+//   ipAddress "127.0.0.1:<client's port>", unique per connection. RPCMode.Server (and a client's Others)
+//   goes to the server; a server's Others to every client; RPC(name, player) to that player's
+//   connection, dropped if there is none. Connect reaches loopback addresses only; any other ends in
+//   OnFailedToConnect.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -70,64 +58,35 @@ namespace UnityEngine
 
 	public class NetworkView : Behaviour
 	{
-		internal int m_peer = Network.localPeer;
-
-		public NetworkView()
-		{
-			Network.s_views.Add(this);
-		}
-
 		public NetworkStateSynchronization stateSynchronization { get; set; }
 
 		public void RPC(string name, RPCMode mode, params object[] args)
 		{
-			Network.SendRpc(this, name, mode, -1, args);
+			Network.SendRpc(name, mode, -1, args);
 		}
 
 		public void RPC(string name, NetworkPlayer target, params object[] args)
 		{
-			Network.SendRpc(this, name, null, target.m_index, args);
+			Network.SendRpc(name, null, target.m_index, args);
 		}
 	}
 
 	public static class Network
 	{
-		class Peer
-		{
-			public int id;
-			public TcpListener listener;
-			public int port;
-			public List<Conn> clients = new List<Conn>();
-			public Conn server;
-			public bool connected;
-			public int nextIndex = 1;
-		}
-
-		// One end of a TCP connection; player is the other end as this end sees it.
+		// One end of a TCP connection; player is the other end. Closed on the main thread only.
 		class Conn
 		{
-			public Peer owner;
 			public Socket socket;
 			public NetworkPlayer player;
-			public int localPort;
-			public bool toLocalServer;
-			public Conn pair;
-			public int sent;
-			public int received;
 			public bool closed;
-			public bool eof;
 
 			public void Close()
 			{
-				lock (s_lock)
+				if (closed)
 				{
-					if (closed)
-					{
-						return;
-					}
-					closed = true;
-					s_local.Remove(this);
+					return;
 				}
+				closed = true;
 				try
 				{
 					socket.Shutdown(SocketShutdown.Both);
@@ -140,39 +99,26 @@ namespace UnityEngine
 		}
 
 		static readonly object s_lock = new object();
-		static readonly Dictionary<int, Peer> s_peers = new Dictionary<int, Peer>();
 		static readonly Queue<Action> s_events = new Queue<Action>();
-		// Open connections whose two ends are both in this process.
-		static readonly List<Conn> s_local = new List<Conn>();
-		internal static readonly List<NetworkView> s_views = new List<NetworkView>();
+		static TcpListener s_listener;
+		static int s_port;
+		static readonly List<Conn> s_clients = new List<Conn>();
+		static int s_nextIndex = 1;
+		static Conn s_server;
+		static bool s_connected;
 		static NetworkRunner s_runner;
-
-		// Not Unity's: the peer the static members speak for (see the top comment).
-		public static int localPeer { get; set; }
-
-		static Peer GetPeer(int id)
-		{
-			Peer p;
-			if (!s_peers.TryGetValue(id, out p))
-			{
-				p = new Peer { id = id };
-				s_peers[id] = p;
-			}
-			return p;
-		}
 
 		public static NetworkPeerType peerType
 		{
 			get
 			{
-				Peer p = GetPeer(localPeer);
-				if (p.listener != null)
+				if (s_listener != null)
 				{
 					return NetworkPeerType.Server;
 				}
-				if (p.server != null)
+				if (s_server != null)
 				{
-					return p.connected ? NetworkPeerType.Client : NetworkPeerType.Connecting;
+					return s_connected ? NetworkPeerType.Client : NetworkPeerType.Connecting;
 				}
 				return NetworkPeerType.Disconnected;
 			}
@@ -181,39 +127,26 @@ namespace UnityEngine
 		public static bool isServer { get { return peerType == NetworkPeerType.Server; } }
 		public static bool isClient { get { return peerType == NetworkPeerType.Client; } }
 
-		public static NetworkPlayer player
-		{
-			get
-			{
-				Peer p = GetPeer(localPeer);
-				if (p.server != null)
-				{
-					return new NetworkPlayer(-1, "127.0.0.1:" + p.server.localPort);
-				}
-				return new NetworkPlayer(0, "127.0.0.1");
-			}
-		}
+		public static NetworkPlayer player { get { return new NetworkPlayer(0, "127.0.0.1"); } }
 
 		public static NetworkPlayer[] connections
 		{
 			get
 			{
-				Peer p = GetPeer(localPeer);
-				if (p.server != null && p.connected)
+				if (s_server != null && s_connected)
 				{
-					return new NetworkPlayer[] { p.server.player };
+					return new NetworkPlayer[] { s_server.player };
 				}
-				return p.clients.ConvertAll(c => c.player).ToArray();
+				return s_clients.ConvertAll(c => c.player).ToArray();
 			}
 		}
 
-		// The listening port of the current peer, 0 if it is not a server (for the Bonjour stand-in).
-		internal static int serverPort { get { Peer p = GetPeer(localPeer); return p.listener != null ? p.port : 0; } }
+		// The listening port, 0 if this is not a server (for the Bonjour stand-in).
+		internal static int serverPort { get { return s_listener != null ? s_port : 0; } }
 
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
-			Peer p = GetPeer(localPeer);
-			if (p.listener != null || p.server != null)
+			if (s_listener != null || s_server != null)
 			{
 				return NetworkConnectionError.AlreadyConnectedToServer;
 			}
@@ -228,17 +161,16 @@ namespace UnityEngine
 				Debug.LogError("Network.InitializeServer: " + e.Message);
 				return NetworkConnectionError.CreateSocketOrThreadFailure;
 			}
-			p.listener = listener;
-			p.port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			StartThread(() => AcceptLoop(p, listener));
-			Post(() => Deliver(p.id, "OnServerInitialized", null));
+			s_listener = listener;
+			s_port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			StartThread(() => AcceptLoop(listener));
+			Post(() => EngineLoop.SendToAll("OnServerInitialized"));
 			return NetworkConnectionError.NoError;
 		}
 
 		public static NetworkConnectionError Connect(string IP, int remotePort)
 		{
-			Peer p = GetPeer(localPeer);
-			if (p.listener != null || p.server != null)
+			if (s_listener != null || s_server != null)
 			{
 				return NetworkConnectionError.AlreadyConnectedToServer;
 			}
@@ -250,44 +182,30 @@ namespace UnityEngine
 			IPAddress address;
 			if (!IPAddress.TryParse(IP, out address) || !IPAddress.IsLoopback(address))
 			{
-				Post(() => Deliver(p.id, "OnFailedToConnect", NetworkConnectionError.ConnectionFailed));
+				Post(() => EngineLoop.SendToAll("OnFailedToConnect", NetworkConnectionError.ConnectionFailed));
 				return NetworkConnectionError.NoError;
 			}
-			Conn c = new Conn { owner = p, player = new NetworkPlayer(0, IP) };
+			Conn c = new Conn { player = new NetworkPlayer(0, IP) };
 			c.socket = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 			try
 			{
-				// Bound first so the port is known before the server can accept.
-				c.socket.Bind(new IPEndPoint(address, 0));
-				c.localPort = ((IPEndPoint)c.socket.LocalEndPoint).Port;
-				foreach (Peer other in s_peers.Values)
-				{
-					c.toLocalServer |= other.listener != null && other.port == remotePort;
-				}
-				if (c.toLocalServer)
-				{
-					lock (s_lock)
-					{
-						s_local.Add(c);
-					}
-				}
 				c.socket.Connect(address, remotePort);
 			}
 			catch (SocketException)
 			{
 				c.Close();
-				Post(() => Deliver(p.id, "OnFailedToConnect", NetworkConnectionError.ConnectionFailed));
+				Post(() => EngineLoop.SendToAll("OnFailedToConnect", NetworkConnectionError.ConnectionFailed));
 				return NetworkConnectionError.NoError;
 			}
-			p.server = c;
-			p.connected = false;
+			s_server = c;
+			s_connected = false;
 			StartThread(() => ReadLoop(c));
 			Post(() =>
 			{
-				if (p.server == c)
+				if (s_server == c)
 				{
-					p.connected = true;
-					Deliver(p.id, "OnConnectedToServer", null);
+					s_connected = true;
+					EngineLoop.SendToAll("OnConnectedToServer");
 				}
 			});
 			return NetworkConnectionError.NoError;
@@ -295,27 +213,23 @@ namespace UnityEngine
 
 		public static void Disconnect()
 		{
-			Peer p = GetPeer(localPeer);
-			bool wasUp = p.listener != null || (p.server != null && p.connected);
-			if (p.listener != null)
+			bool wasUp = s_listener != null || (s_server != null && s_connected);
+			if (s_listener != null)
 			{
-				p.listener.Stop();
-				p.listener = null;
-				foreach (Conn c in p.clients)
-				{
-					c.Close();
-				}
-				p.clients.Clear();
+				s_listener.Stop();
+				s_listener = null;
+				s_clients.ForEach(c => c.Close());
+				s_clients.Clear();
 			}
-			if (p.server != null)
+			if (s_server != null)
 			{
-				p.server.Close();
-				p.server = null;
-				p.connected = false;
+				s_server.Close();
+				s_server = null;
+				s_connected = false;
 			}
 			if (wasUp)
 			{
-				Post(() => Deliver(p.id, "OnDisconnectedFromServer", NetworkDisconnection.Disconnected));
+				Post(() => EngineLoop.SendToAll("OnDisconnectedFromServer", NetworkDisconnection.Disconnected));
 			}
 		}
 
@@ -326,7 +240,7 @@ namespace UnityEngine
 			t.Start();
 		}
 
-		static void AcceptLoop(Peer p, TcpListener listener)
+		static void AcceptLoop(TcpListener listener)
 		{
 			while (true)
 			{
@@ -340,23 +254,16 @@ namespace UnityEngine
 					return;
 				}
 				IPEndPoint remote = (IPEndPoint)socket.RemoteEndPoint;
-				Conn c = new Conn { owner = p, socket = socket };
+				Conn c = new Conn { socket = socket };
 				lock (s_lock)
 				{
-					c.player = new NetworkPlayer(p.nextIndex++, remote.Address + ":" + remote.Port);
-					Conn local = s_local.Find(o => o.toLocalServer && o.pair == null && o.localPort == remote.Port);
-					if (local != null)
-					{
-						local.pair = c;
-						c.pair = local;
-						s_local.Add(c);
-					}
+					c.player = new NetworkPlayer(s_nextIndex++, remote.Address + ":" + remote.Port);
 					s_events.Enqueue(() =>
 					{
-						if (p.listener == listener && !c.closed)
+						if (s_listener == listener && !c.closed)
 						{
-							p.clients.Add(c);
-							Deliver(p.id, "OnPlayerConnected", c.player);
+							s_clients.Add(c);
+							EngineLoop.SendToAll("OnPlayerConnected", c.player);
 						}
 						else
 						{
@@ -386,10 +293,9 @@ namespace UnityEngine
 						{
 							if (!c.closed)
 							{
-								DeliverRpc(c.owner.id, name, arg, c.player);
+								DeliverRpc(name, arg, c.player);
 							}
 						});
-						c.received++;
 					}
 				}
 			}
@@ -399,44 +305,38 @@ namespace UnityEngine
 			}
 			lock (s_lock)
 			{
-				c.eof = true;
-				if (!c.closed)
-				{
-					s_events.Enqueue(() => Dropped(c, how));
-				}
+				s_events.Enqueue(() => Dropped(c, how));
 			}
 		}
 
 		static void Dropped(Conn c, NetworkDisconnection how)
 		{
 			c.Close();
-			Peer p = c.owner;
-			if (p.clients.Remove(c))
+			if (s_clients.Remove(c))
 			{
-				Deliver(p.id, "OnPlayerDisconnected", c.player);
+				EngineLoop.SendToAll("OnPlayerDisconnected", c.player);
 			}
-			else if (p.server == c)
+			else if (s_server == c)
 			{
-				p.server = null;
-				p.connected = false;
-				Deliver(p.id, "OnDisconnectedFromServer", how);
+				s_server = null;
+				s_connected = false;
+				EngineLoop.SendToAll("OnDisconnectedFromServer", how);
 			}
 		}
 
-		internal static void SendRpc(NetworkView view, string name, RPCMode? mode, int target, object[] args)
+		internal static void SendRpc(string name, RPCMode? mode, int target, object[] args)
 		{
-			Peer p = GetPeer(view.m_peer);
 			string arg = args != null && args.Length > 0 && args[0] != null ? args[0].ToString() : string.Empty;
-			if (p.server != null && p.connected)
+			if (s_server != null && s_connected)
 			{
 				if (mode != null || target == 0)
 				{
-					Write(p.server, name, arg);
+					Write(s_server, name, arg);
 				}
 			}
-			else if (p.listener != null)
+			else
 			{
-				foreach (Conn c in p.clients)
+				foreach (Conn c in s_clients)
 				{
 					if (mode == RPCMode.Others || (mode == null && c.player.m_index == target))
 					{
@@ -449,10 +349,6 @@ namespace UnityEngine
 		static void Write(Conn c, string name, string arg)
 		{
 			byte[] line = Encoding.UTF8.GetBytes(name + " " + Convert.ToBase64String(Encoding.UTF8.GetBytes(arg)) + "\n");
-			lock (s_lock)
-			{
-				c.sent++;
-			}
 			try
 			{
 				c.socket.Send(line);
@@ -478,68 +374,33 @@ namespace UnityEngine
 			}
 		}
 
-		// Sends a message to every active object of the peer (see the top comment).
-		internal static void Deliver(int peer, string message, object arg)
-		{
-			int previous = localPeer;
-			localPeer = peer;
-			try
-			{
-				foreach (GameObject g in EngineLoop.Objects.ToArray())
-				{
-					if (g && g.activeInHierarchy)
-					{
-						NetworkView view = g.GetComponent<NetworkView>();
-						if (view == null || view.m_peer == peer)
-						{
-							EngineLoop.Send(g, message, arg);
-						}
-					}
-				}
-			}
-			finally
-			{
-				localPeer = previous;
-			}
-		}
-
-		static void DeliverRpc(int peer, string name, string arg, NetworkPlayer sender)
+		static void DeliverRpc(string name, string arg, NetworkPlayer sender)
 		{
 			NetworkMessageInfo info = new NetworkMessageInfo { m_sender = sender };
 			bool found = false;
-			int previous = localPeer;
-			localPeer = peer;
-			try
+			foreach (GameObject g in EngineLoop.Objects.ToArray())
 			{
-				s_views.RemoveAll(v => v == null);
-				foreach (NetworkView view in s_views.ToArray())
+				if (g.GetComponent<NetworkView>() == null)
 				{
-					if (view.m_peer != peer)
+					continue;
+				}
+				foreach (MonoBehaviour b in g.GetComponents<MonoBehaviour>())
+				{
+					MethodInfo method = EngineLoop.FindMethod(b.GetType(), name, 2);
+					if (method == null)
 					{
 						continue;
 					}
-					foreach (MonoBehaviour b in view.GetComponents<MonoBehaviour>())
+					found = true;
+					try
 					{
-						MethodInfo method = EngineLoop.FindMethod(b.GetType(), name, 2);
-						if (method == null)
-						{
-							continue;
-						}
-						found = true;
-						try
-						{
-							method.Invoke(b, new object[] { arg, info });
-						}
-						catch (TargetInvocationException e)
-						{
-							Debug.LogException(e.InnerException);
-						}
+						method.Invoke(b, new object[] { arg, info });
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException);
 					}
 				}
-			}
-			finally
-			{
-				localPeer = previous;
 			}
 			if (!found)
 			{
@@ -547,29 +408,8 @@ namespace UnityEngine
 			}
 		}
 
-		// True when nothing is in flight between two ends that are both in this process.
-		static bool Quiet()
-		{
-			lock (s_lock)
-			{
-				foreach (Conn c in s_local)
-				{
-					if (c.pair == null ? !c.eof : (c.pair.closed ? !c.eof : c.sent != c.pair.received))
-					{
-						return false;
-					}
-				}
-			}
-			return true;
-		}
-
 		internal static void Pump()
 		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!Quiet() && watch.ElapsedMilliseconds < 1000)
-			{
-				Thread.Sleep(1);
-			}
 			BonjourManager.Poll();
 			Action[] batch;
 			lock (s_lock)
@@ -583,32 +423,28 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void ShutDownAll()
+		internal static void ShutDown()
 		{
-			foreach (Peer p in s_peers.Values)
+			if (s_listener != null)
 			{
-				if (p.listener != null)
-				{
-					p.listener.Stop();
-				}
-				foreach (Conn c in p.clients)
-				{
-					c.Close();
-				}
-				if (p.server != null)
-				{
-					p.server.Close();
-				}
+				s_listener.Stop();
+				s_listener = null;
 			}
-			s_peers.Clear();
+			s_clients.ForEach(c => c.Close());
+			s_clients.Clear();
+			if (s_server != null)
+			{
+				s_server.Close();
+				s_server = null;
+			}
+			s_connected = false;
 			lock (s_lock)
 			{
 				s_events.Clear();
-				s_local.Clear();
+				s_nextIndex = 1;
 			}
-			localPeer = 0;
 			s_runner = null;
-			BonjourManager.ShutDownAll();
+			BonjourManager.ShutDown();
 		}
 	}
 
@@ -622,12 +458,12 @@ namespace UnityEngine
 
 		void OnDestroy()
 		{
-			Network.ShutDownAll();
+			Network.ShutDown();
 		}
 
 		void OnApplicationQuit()
 		{
-			Network.ShutDownAll();
+			Network.ShutDown();
 		}
 	}
 }
