@@ -214,23 +214,28 @@ namespace UnityEngine
 		public static void Disconnect()
 		{
 			bool wasUp = s_listener != null || (s_server != null && s_connected);
-			if (s_listener != null)
-			{
-				s_listener.Stop();
-				s_listener = null;
-				s_clients.ForEach(c => c.Close());
-				s_clients.Clear();
-			}
-			if (s_server != null)
-			{
-				s_server.Close();
-				s_server = null;
-				s_connected = false;
-			}
+			CloseSockets();
 			if (wasUp)
 			{
 				Post(() => EngineLoop.SendToAll("OnDisconnectedFromServer", NetworkDisconnection.Disconnected));
 			}
+		}
+
+		static void CloseSockets()
+		{
+			if (s_listener != null)
+			{
+				s_listener.Stop();
+				s_listener = null;
+			}
+			s_clients.ForEach(c => c.Close());
+			s_clients.Clear();
+			if (s_server != null)
+			{
+				s_server.Close();
+				s_server = null;
+			}
+			s_connected = false;
 		}
 
 		static void StartThread(ThreadStart body)
@@ -425,19 +430,7 @@ namespace UnityEngine
 
 		internal static void ShutDown()
 		{
-			if (s_listener != null)
-			{
-				s_listener.Stop();
-				s_listener = null;
-			}
-			s_clients.ForEach(c => c.Close());
-			s_clients.Clear();
-			if (s_server != null)
-			{
-				s_server.Close();
-				s_server = null;
-			}
-			s_connected = false;
+			CloseSockets();
 			lock (s_lock)
 			{
 				s_events.Clear();
