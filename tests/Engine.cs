@@ -10,9 +10,16 @@ using Xunit;
 public abstract class EngineTest : IDisposable
 {
 	protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	// What the engine logs during the test.
+	protected readonly StringWriter Log = new StringWriter();
+	readonly TextWriter m_console = Console.Out;
+	readonly bool m_failOnException;
 
-	protected EngineTest()
+	// failOnException: the test fails if a message the engine delivered threw.
+	protected EngineTest(bool failOnException = false)
 	{
+		m_failOnException = failOnException;
+		Console.SetOut(Log);
 		EngineLoop.Reset();
 		Directory.CreateDirectory(DataPath);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
@@ -20,8 +27,11 @@ public abstract class EngineTest : IDisposable
 
 	public virtual void Dispose()
 	{
+		Console.SetOut(m_console);
 		EngineLoop.Reset();
 		Directory.Delete(DataPath, true);
+		if (m_failOnException)
+			Assert.DoesNotContain("Exception:", Log.ToString());
 	}
 
 	protected string SavePath { get { return Path.Combine(DataPath, "data.txt"); } }

@@ -7,18 +7,8 @@ using Xunit;
 
 public class FarmTests : EngineTest
 {
-	// What the engine logs; a job that throws inside a message shows here.
-	readonly StringWriter m_log = new StringWriter();
-	readonly TextWriter m_out = Console.Out;
 
-	public FarmTests() { Console.SetOut(m_log); }
-
-	public override void Dispose()
-	{
-		Console.SetOut(m_out);
-		base.Dispose();
-		Assert.DoesNotContain("Exception:", m_log.ToString());
-	}
+	public FarmTests() : base(true) { }
 
 	static float Value(WorldResources.ResourceType type) { return InGameWorld.Instance.m_worldResources.GetValue(type); }
 

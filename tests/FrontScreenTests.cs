@@ -10,8 +10,6 @@ using WalkthroughType = WalkthroughRoot.WalkthroughType;
 // Log-in, landing, walkthrough, world map and the screens around them.
 public class FrontScreenTests : EngineTest
 {
-	readonly StringWriter m_log = new StringWriter();
-	readonly TextWriter m_console = Console.Out;
 	ServerStandIn m_server;
 
 	public FrontScreenTests()
@@ -20,12 +18,10 @@ public class FrontScreenTests : EngineTest
 		WalkthroughRoot.m_nextWalkthroughType = WalkthroughType.None;
 		WalkthroughRoot.m_screenTypeAfterWalkthrough = ScreenType.None;
 		typeof(WorldMapRoot).GetField("m_playStagesInSequence", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-		Console.SetOut(m_log);
 	}
 
 	public override void Dispose()
 	{
-		Console.SetOut(m_console);
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
 		if (m_server != null)
 			m_server.Dispose();
@@ -191,7 +187,7 @@ public class FrontScreenTests : EngineTest
 		string save = File.ReadAllText(SavePath);
 		Assert.Contains("\"m_firstName\":\"Ada\",\"m_lastName\":\"Lovelace\",\"m_teacherUid\":\"AB12\"", save);
 		RunToScreen(ScreenType.Landing);
-		Assert.DoesNotContain("[OpenURL]", m_log.ToString());
+		Assert.DoesNotContain("[OpenURL]", Log.ToString());
 	}
 
 	[Fact]
@@ -227,7 +223,7 @@ public class FrontScreenTests : EngineTest
 		root.SetActive(true);
 		Click(next);
 		RunToScreen(ScreenType.Landing);
-		Assert.Contains("[OpenURL] " + WalkthroughRoot.GetVideoPathForWalkthrough(WalkthroughType.Introduction), m_log.ToString());
+		Assert.Contains("[OpenURL] " + WalkthroughRoot.GetVideoPathForWalkthrough(WalkthroughType.Introduction), Log.ToString());
 	}
 
 	[Theory]
@@ -306,7 +302,7 @@ public class FrontScreenTests : EngineTest
 		EngineLoop.Frame();
 		Click(landing.m_levelButtons[(int)button].m_button);
 		RunToScreen(screen);
-		Assert.Equal(video != WalkthroughType.None, m_log.ToString().Contains("[OpenURL] " + WalkthroughRoot.GetVideoPathForWalkthrough(video)));
+		Assert.Equal(video != WalkthroughType.None, Log.ToString().Contains("[OpenURL] " + WalkthroughRoot.GetVideoPathForWalkthrough(video)));
 		if (kenyaStage >= 0)
 		{
 			Assert.Equal("KENYA", WorldMapRoot.Instance.m_locationVariable.text);
@@ -328,7 +324,7 @@ public class FrontScreenTests : EngineTest
 		EngineLoop.Frame();
 		Assert.False(walkthrough.m_clickToContinueLabel.gameObject.activeSelf);
 		RunUntil(() => walkthrough.m_clickToContinueLabel.gameObject.activeSelf);
-		Assert.Contains("[OpenURL] " + WalkthroughRoot.m_externalYoutubeBrowserVideoPath[4], m_log.ToString());
+		Assert.Contains("[OpenURL] " + WalkthroughRoot.m_externalYoutubeBrowserVideoPath[4], Log.ToString());
 		RunToScreen(ScreenType.LandUse);
 	}
 
@@ -343,7 +339,7 @@ public class FrontScreenTests : EngineTest
 		BuildWalkthrough();
 		RunToScreen(ScreenType.WorldMap);
 		string opened = video == WalkthroughType.None ? "[OpenURL]" : "[OpenURL] " + WalkthroughRoot.GetVideoPathForWalkthrough(video);
-		Assert.Equal(video != WalkthroughType.None, m_log.ToString().Contains(opened));
+		Assert.Equal(video != WalkthroughType.None, Log.ToString().Contains(opened));
 	}
 
 	// ---- World map ----
@@ -470,7 +466,7 @@ public class FrontScreenTests : EngineTest
 		landing.SendMessage("VideoButtonClicked");
 		Assert.True(landing.m_videoWindow.gameObject.activeSelf);
 		Click(landing.m_videoWindow.m_videoButtons[0].m_button);
-		Assert.Contains("play_fullscreen_movie " + WalkthroughRoot.GetVideoPathForWalkthrough(WalkthroughType.RotundaWater), m_log.ToString());
+		Assert.Contains("play_fullscreen_movie " + WalkthroughRoot.GetVideoPathForWalkthrough(WalkthroughType.RotundaWater), Log.ToString());
 		Click(landing.m_rotundaButtons[0]);
 		RunToScreen(ScreenType.WorldMap);
 		Assert.False(StorageManager.Instance.GetUserData().m_seenIntroVideo);

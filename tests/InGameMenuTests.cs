@@ -7,18 +7,8 @@ using Xunit;
 
 public class InGameMenuTests : EngineTest
 {
-	// What the engine logs; a job that throws inside a message shows here.
-	readonly StringWriter m_log = new StringWriter();
-	readonly TextWriter m_out = Console.Out;
 
-	public InGameMenuTests() { Console.SetOut(m_log); }
-
-	public override void Dispose()
-	{
-		Console.SetOut(m_out);
-		base.Dispose();
-		Assert.DoesNotContain("Exception:", m_log.ToString());
-	}
+	public InGameMenuTests() : base(true) { }
 
 	// The running stage with the menu parts the scene wires beyond the farm: the plot menu's water
 	// and soil groups, buttons with colliders, the three nutrient buttons of crop select's page 2.

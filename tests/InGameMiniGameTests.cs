@@ -8,18 +8,8 @@ using static InGameMenuTests;
 
 public class InGameMiniGameTests : EngineTest
 {
-	// What the engine logs; a job that throws inside a message shows here.
-	readonly StringWriter m_log = new StringWriter();
-	readonly TextWriter m_out = Console.Out;
 
-	public InGameMiniGameTests() { Console.SetOut(m_log); }
-
-	public override void Dispose()
-	{
-		Console.SetOut(m_out);
-		base.Dispose();
-		Assert.DoesNotContain("Exception:", m_log.ToString());
-	}
+	public InGameMiniGameTests() : base(true) { }
 
 	// Kenya stage 2 (nutrients on), with the nutrients game's four gauges and the 4R games'
 	// settings as the scene holds them.

@@ -10,19 +10,10 @@ using Xunit;
 // common barrels, and buttons whose UIButtonMessage calls the window's handlers.
 public class ResultsTests : EngineTest
 {
-	readonly StringWriter m_log = new StringWriter();
-	readonly TextWriter m_out = Console.Out;
 	ResultsRoot m_root;
 	ResultsBarrelDiagramWindow m_w;
 
-	public ResultsTests() { Console.SetOut(m_log); }
-
-	public override void Dispose()
-	{
-		Console.SetOut(m_out);
-		base.Dispose();
-		Assert.DoesNotContain("Exception:", m_log.ToString());
-	}
+	public ResultsTests() : base(true) { }
 
 	// A serializable group of the scene: its object and sprite fields get children of the holder.
 	static T Group<T>(Component holder) where T : new()
@@ -357,7 +348,7 @@ public class ResultsTests : EngineTest
 		NetworkManager.StageData stage = Assert.Single(save.m_offlineClientDataOnServer.m_stageData).Value;
 		Assert.True(stage.m_isStageComplete);
 		Assert.Equal(600, stage.m_sustainabilityScore);
-		Assert.Contains("results_completed_stage_canada_2", m_log.ToString());
+		Assert.Contains("results_completed_stage_canada_2", Log.ToString());
 	}
 
 	[Theory]
