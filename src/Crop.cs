@@ -226,7 +226,8 @@ public class Crop : Base
 		}
 	}
 
-	// Share of the full harvest: good plants, less the random event's damage percentage.
+	// Share of the full harvest: the good plants. A random event's damage has already turned
+	// plants bad, so Owner.EventDamage only records it.
 	float Quality
 	{
 		get
@@ -239,7 +240,7 @@ public class Crop : Base
 					good += 1.0f;
 				}
 			}
-			return Mathf.Clamp01(good / m_plants.Length * (1.0f - Owner.EventDamage / 100.0f));
+			return good / m_plants.Length;
 		}
 	}
 

@@ -27,8 +27,9 @@ public abstract class EngineTest : IDisposable
 
 	public virtual void Dispose()
 	{
-		Console.SetOut(m_console);
+		// What the scene's unload logs is read too.
 		EngineLoop.Reset();
+		Console.SetOut(m_console);
 		Directory.Delete(DataPath, true);
 		if (m_failOnException)
 			Assert.DoesNotContain("Exception:", Log.ToString());

@@ -136,6 +136,7 @@ public class FarmTests : EngineTest
 			m_damagePercentage = 50, m_affectsOneCrop = true, m_affectedCrop = Crop.CropType.SugarCane };
 		FarmScene.Set(farm.Root.m_randomEventWindow, "m_randomEvents", new[] { disease });
 		farm.Start();
+		CropInfo("SugarCane").m_waterUsePerSecond = 0f;
 		Plant(farm.Group, "SugarCane", Crop.SoilNutrientsPractice.Standard);
 		RunUntil(() => disease.HasTriggered, 40);
 		Assert.True(farm.Root.m_randomEventWindow.gameObject.activeSelf);
@@ -144,8 +145,8 @@ public class FarmTests : EngineTest
 		farm.Root.m_randomEventWindow.ContinueClicked();
 		float profit = Value(WorldResources.ResourceType.Economic_Profit);
 		GrowAndHarvest(farm.Group);
-		// Five of nine plants turned bad and the event's 50% damage: under a quarter of 4 x 700.
-		Assert.InRange(Value(WorldResources.ResourceType.Economic_Profit) - profit, 1f, 700f);
+		// The disease turns round(9 x 50%) = 4 of nine plants bad, once: 5/9 of 4 x 700.
+		Assert.Equal(profit + 2800f * 5 / 9, Value(WorldResources.ResourceType.Economic_Profit), 1);
 
 		farm.Group.SelectCropToPlant();
 		EngineLoop.Run(1);
@@ -274,19 +275,28 @@ public class FarmTests : EngineTest
 	}
 
 	[Fact]
-	public void BadPlantsAndEventDamageCutTheHarvest()
+	public void ARandomEventCutsEveryPlotItHitsOnce()
 	{
-		FarmScene farm = FarmScene.Build(Global.RotundaLocation.Kenya, 1);
+		FarmScene farm = FarmScene.Build(Global.RotundaLocation.India, 0, 3);
+		WorldObjectGroup second = FarmScene.Part<WorldObjectGroup>("Group02", farm.Location);
+		second.m_worldObjectType = WorldObject.WorldObjectType.EmptyLandPlot;
+		for (int i = 0; i < 3; ++i)
+			FarmScene.Part<WorldObject>("Tile1" + i, second).m_startingStage = "Dirt";
+		RandomEvent.RandomEventInfo flood = new RandomEvent.RandomEventInfo { m_eventType = RandomEvent.EventType.Flood, m_title = "Flood", m_damagePercentage = 40 };
+		FarmScene.Set(farm.Root.m_randomEventWindow, "m_randomEvents", new[] { flood });
 		farm.Start();
-		CropInfo("Beans").m_waterUsePerSecond = 0f;
-		Plant(farm.Group, "Beans");
-		farm.Group.TurnGoodGrowingCropsBad(3);
-		farm.Group.m_eventDamage = 50f;
-		RunUntil(() => farm.Group.IsReadyToHarvestCrop(), 30);
-		float profit = Value(WorldResources.ResourceType.Economic_Profit);
-		GrowAndHarvest(farm.Group);
-		// Four tiles of 300 with six of nine plants good, halved by the event.
-		Assert.Equal(profit + 400f, Value(WorldResources.ResourceType.Economic_Profit), 1);
+		CropInfo("Rice").m_waterUsePerSecond = 0f;
+		Plant(farm.Group, "Rice");
+		Plant(second, "Rice");
+		RunUntil(() => flood.HasTriggered, 30);
+		farm.Root.m_randomEventWindow.ContinueClicked();
+		// The flood turns round(9 x 40%) = 4 of 9 plants bad in each plot: each pays 5/9 of 3 x 400.
+		foreach (WorldObjectGroup group in new[] { farm.Group, second })
+		{
+			float profit = Value(WorldResources.ResourceType.Economic_Profit);
+			GrowAndHarvest(group);
+			Assert.Equal(profit + 1200f * 5 / 9, Value(WorldResources.ResourceType.Economic_Profit), 1);
+		}
 	}
 
 	[Fact]

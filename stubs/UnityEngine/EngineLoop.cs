@@ -234,27 +234,35 @@ namespace UnityEngine
 			GameObject g = o as GameObject;
 			if (g != null)
 			{
-				foreach (Transform c in g.transform.m_children.ToArray())
-					DestroyNow(c.gameObject);
-				foreach (Component c in g.m_components.ToArray())
-					DestroyComponent(c);
+				// As in the engine, every component of the hierarchy gets its OnDestroy while the
+				// others are still there; then all of them go.
+				List<GameObject> tree = Tree(g);
+				foreach (GameObject t in tree)
+					foreach (Component c in t.m_components.ToArray())
+						if (!c.m_destroyed)
+							DestroyComponent(c, false);
+				foreach (GameObject t in tree)
+				{
+					foreach (Component c in t.m_components)
+						c.m_destroyed = true;
+					t.m_destroyed = true;
+					Objects.Remove(t);
+				}
 				if (g.transform.m_parent != null)
 					g.transform.m_parent.m_children.Remove(g.transform);
-				g.m_destroyed = true;
-				Objects.Remove(g);
 			}
 			else if (o is Transform)
 				DestroyNow(((Transform)o).gameObject);
 			else if (o is Component)
 			{
-				DestroyComponent((Component)o);
+				DestroyComponent((Component)o, true);
 				((Component)o).gameObject.m_components.Remove((Component)o);
 			}
 			else
 				o.m_destroyed = true;
 		}
 
-		static void DestroyComponent(Component c)
+		static void DestroyComponent(Component c, bool mark)
 		{
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null)
@@ -264,7 +272,8 @@ namespace UnityEngine
 				if (b.m_awoken)
 					Invoke(b, "OnDestroy", null, false);
 			}
-			c.m_destroyed = true;
+			if (mark)
+				c.m_destroyed = true;
 		}
 
 		// Makes a copy of a hierarchy as Unity's Instantiate does: new components get the serialized
