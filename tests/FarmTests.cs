@@ -128,6 +128,15 @@ public class FarmTests : EngineTest
 		Assert.StartsWith("\"Your beans fed", ((UILabel)FarmScene.Get(root.m_marketAccessWindow, "m_thankYouQuote")).text);
 	}
 
+	static WorldObjectGroup SecondPlot(FarmScene farm, int tiles)
+	{
+		WorldObjectGroup group = FarmScene.Part<WorldObjectGroup>("Group02", farm.Location);
+		group.m_worldObjectType = WorldObject.WorldObjectType.EmptyLandPlot;
+		for (int i = 0; i < tiles; ++i)
+			FarmScene.Part<WorldObject>("Tile1" + i, group).m_startingStage = "Dirt";
+		return group;
+	}
+
 	[Fact]
 	public void SugarCaneDiseaseDamagesTheCaneAndBlocksReplantingIt()
 	{
@@ -135,18 +144,23 @@ public class FarmTests : EngineTest
 		RandomEvent.RandomEventInfo disease = new RandomEvent.RandomEventInfo { m_eventType = RandomEvent.EventType.CropDisease, m_title = "Cane Disease",
 			m_damagePercentage = 50, m_affectsOneCrop = true, m_affectedCrop = Crop.CropType.SugarCane };
 		FarmScene.Set(farm.Root.m_randomEventWindow, "m_randomEvents", new[] { disease });
+		WorldObjectGroup second = SecondPlot(farm, 4);
 		farm.Start();
 		CropInfo("SugarCane").m_waterUsePerSecond = 0f;
 		Plant(farm.Group, "SugarCane", Crop.SoilNutrientsPractice.Standard);
+		Plant(second, "SugarCane", Crop.SoilNutrientsPractice.Standard);
 		RunUntil(() => disease.HasTriggered, 40);
 		Assert.True(farm.Root.m_randomEventWindow.gameObject.activeSelf);
-		Assert.True(farm.Group.m_diseasedCrop);
-		Assert.True(farm.Group.IsReadyToHarvestCrop());
 		farm.Root.m_randomEventWindow.ContinueClicked();
-		float profit = Value(WorldResources.ResourceType.Economic_Profit);
-		GrowAndHarvest(farm.Group);
-		// The disease turns round(9 x 50%) = 4 of nine plants bad, once: 5/9 of 4 x 700.
-		Assert.Equal(profit + 2800f * 5 / 9, Value(WorldResources.ResourceType.Economic_Profit), 1);
+		// The disease turns round(9 x 50%) = 4 of nine plants bad in each cane plot, once: 5/9 of 4 x 700.
+		foreach (WorldObjectGroup group in new[] { farm.Group, second })
+		{
+			Assert.True(group.m_diseasedCrop);
+			Assert.True(group.IsReadyToHarvestCrop());
+			float profit = Value(WorldResources.ResourceType.Economic_Profit);
+			GrowAndHarvest(group);
+			Assert.Equal(profit + 2800f * 5 / 9, Value(WorldResources.ResourceType.Economic_Profit), 1);
+		}
 
 		farm.Group.SelectCropToPlant();
 		EngineLoop.Run(1);
@@ -278,10 +292,7 @@ public class FarmTests : EngineTest
 	public void ARandomEventCutsEveryPlotItHitsOnce()
 	{
 		FarmScene farm = FarmScene.Build(Global.RotundaLocation.India, 0, 3);
-		WorldObjectGroup second = FarmScene.Part<WorldObjectGroup>("Group02", farm.Location);
-		second.m_worldObjectType = WorldObject.WorldObjectType.EmptyLandPlot;
-		for (int i = 0; i < 3; ++i)
-			FarmScene.Part<WorldObject>("Tile1" + i, second).m_startingStage = "Dirt";
+		WorldObjectGroup second = SecondPlot(farm, 3);
 		RandomEvent.RandomEventInfo flood = new RandomEvent.RandomEventInfo { m_eventType = RandomEvent.EventType.Flood, m_title = "Flood", m_damagePercentage = 40 };
 		FarmScene.Set(farm.Root.m_randomEventWindow, "m_randomEvents", new[] { flood });
 		farm.Start();
