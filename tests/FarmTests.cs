@@ -128,15 +128,6 @@ public class FarmTests : EngineTest
 		Assert.StartsWith("\"Your beans fed", ((UILabel)FarmScene.Get(root.m_marketAccessWindow, "m_thankYouQuote")).text);
 	}
 
-	static WorldObjectGroup SecondPlot(FarmScene farm, int tiles)
-	{
-		WorldObjectGroup group = FarmScene.Part<WorldObjectGroup>("Group02", farm.Location);
-		group.m_worldObjectType = WorldObject.WorldObjectType.EmptyLandPlot;
-		for (int i = 0; i < tiles; ++i)
-			FarmScene.Part<WorldObject>("Tile1" + i, group).m_startingStage = "Dirt";
-		return group;
-	}
-
 	[Fact]
 	public void SugarCaneDiseaseDamagesTheCaneAndBlocksReplantingIt()
 	{
@@ -144,7 +135,7 @@ public class FarmTests : EngineTest
 		RandomEvent.RandomEventInfo disease = new RandomEvent.RandomEventInfo { m_eventType = RandomEvent.EventType.CropDisease, m_title = "Cane Disease",
 			m_damagePercentage = 50, m_affectsOneCrop = true, m_affectedCrop = Crop.CropType.SugarCane };
 		FarmScene.Set(farm.Root.m_randomEventWindow, "m_randomEvents", new[] { disease });
-		WorldObjectGroup second = SecondPlot(farm, 4);
+		WorldObjectGroup second = farm.Plot("Group02", 4);
 		farm.Start();
 		CropInfo("SugarCane").m_waterUsePerSecond = 0f;
 		Plant(farm.Group, "SugarCane", Crop.SoilNutrientsPractice.Standard);
@@ -292,7 +283,7 @@ public class FarmTests : EngineTest
 	public void ARandomEventCutsEveryPlotItHitsOnce()
 	{
 		FarmScene farm = FarmScene.Build(Global.RotundaLocation.India, 0, 3);
-		WorldObjectGroup second = SecondPlot(farm, 3);
+		WorldObjectGroup second = farm.Plot("Group02", 3);
 		RandomEvent.RandomEventInfo flood = new RandomEvent.RandomEventInfo { m_eventType = RandomEvent.EventType.Flood, m_title = "Flood", m_damagePercentage = 40 };
 		FarmScene.Set(farm.Root.m_randomEventWindow, "m_randomEvents", new[] { flood });
 		farm.Start();
