@@ -240,7 +240,7 @@ namespace UnityEngine
 				foreach (GameObject t in tree)
 					foreach (Component c in t.m_components.ToArray())
 						if (!c.m_destroyed)
-							DestroyComponent(c, false);
+							DestroyComponent(c);
 				foreach (GameObject t in tree)
 				{
 					foreach (Component c in t.m_components)
@@ -255,14 +255,15 @@ namespace UnityEngine
 				DestroyNow(((Transform)o).gameObject);
 			else if (o is Component)
 			{
-				DestroyComponent((Component)o, true);
+				DestroyComponent((Component)o);
+				o.m_destroyed = true;
 				((Component)o).gameObject.m_components.Remove((Component)o);
 			}
 			else
 				o.m_destroyed = true;
 		}
 
-		static void DestroyComponent(Component c, bool mark)
+		static void DestroyComponent(Component c)
 		{
 			MonoBehaviour b = c as MonoBehaviour;
 			if (b != null)
@@ -272,8 +273,6 @@ namespace UnityEngine
 				if (b.m_awoken)
 					Invoke(b, "OnDestroy", null, false);
 			}
-			if (mark)
-				c.m_destroyed = true;
 		}
 
 		// Makes a copy of a hierarchy as Unity's Instantiate does: new components get the serialized
