@@ -225,6 +225,11 @@ public class AudioManager : Base
             
             while (currentVolume < destinationVolume)
             {
+                if (destinationVolume != m_musicVolume)
+                {
+                    yield break;
+                }
+                
                 currentVolume += delta * Time.deltaTime;
                 
                 if (currentVolume > destinationVolume)
