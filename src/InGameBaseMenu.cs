@@ -43,6 +43,7 @@ public class InGameBaseMenu : Base
 	{
 		this.m_currentWorldObject = worldObject;
 		InGameWorld.Instance.FocusCameraOnObject(this.m_currentWorldObject.gameObject);
+		HOTween.Kill(base.gameObject.transform);
 		// Starts tiny so the pop-in tween grows from almost nothing.
 		base.gameObject.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
 		base.gameObject.SetActive(true);
