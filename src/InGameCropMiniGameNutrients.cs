@@ -461,7 +461,10 @@ public class InGameCropMiniGameNutrients : Base
 
         // Fill height runs from 16 at zero progress to 90 at full progress, so at a progress of
         // 0.5 it is 16 + 37 = 53.
-        m_currentConfiguration.m_fillSprite.height = (int)(16f + 74f * m_nutrientsGrid.Progress);
+        if (m_currentConfiguration != null)
+        {
+            m_currentConfiguration.m_fillSprite.height = (int)(16f + 74f * m_nutrientsGrid.Progress);
+        }
 
         float deltaTime = Time.deltaTime;
         // This is named timeRemaining but it holds the wasted time from the grid, not a countdown.
