@@ -151,9 +151,12 @@ public class InGameCropSelectWindow : Window
 
 		if( m_selectingReplenishment == ReplenishmentState.ReplenishingPhase )
 		{
-			// In replenishment the threshold becomes twice the best-practice cost of the last
-			// cell, rather than the cheapest seed.
-			lowestCropSeedPrice = (int) (InGameWorld.Instance.ModifyCropSeedCost(m_cells[m_cells.Count-1].CropInfo.m_costOfBestPractice, worldObject) * numberOfObjects * 2f);
+			// In replenishment the threshold becomes twice the best-practice cost of the field's
+			// crop (or the last cell's crop if the field has none), rather than the cheapest seed.
+			Crop.CropInfo replenishCrop = worldObject.GetCropInfo();
+			if (replenishCrop == null)
+				replenishCrop = m_cells[m_cells.Count-1].CropInfo;
+			lowestCropSeedPrice = (int) (InGameWorld.Instance.ModifyCropSeedCost(replenishCrop.m_costOfBestPractice, worldObject) * numberOfObjects * 2f);
 			// The "#,###" format gives an empty string for zero, so a zero cost shows as just "$".
 			m_replenishmentCostLabel.text = "$" + lowestCropSeedPrice.ToString("#,###");
 		}
@@ -475,6 +478,13 @@ public class InGameCropSelectWindow : Window
 			{
 				return;
 			}
+		}
+
+		if (m_cropInfo != null)
+		{
+			float seedCost = InGameWorld.Instance.ModifyCropSeedCost(m_cropInfo.m_cost, m_worldObject)*m_worldObject.GetNumberOfObjectInGroup();
+			InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, seedCost);
+			m_cropInfo = null;
 		}
 
 		HideWindow();

@@ -127,6 +127,20 @@ public class InGameMenuTests : EngineTest
 	}
 
 	[Fact]
+	public void ClosingCropSelectOnThePracticesPageGivesTheSeedBack()
+	{
+		FarmScene farm = Farm(Global.RotundaLocation.Kenya, 1);
+		InGameCropSelectWindow select = farm.Root.m_cropSelectWindow;
+		Press(farm.Group.CropMenu, "PlantCropClicked", farm.Group.CropMenu.m_plantButton);
+		float before = Money;
+		Press(select, "CropSelected", select.GetSelectButton(1));
+		Assert.True(select.m_page02.activeSelf);
+		Press(select, "CloseButtonPressed");
+		Assert.Equal(before, Money);
+		Assert.Equal(WorldObjectGroup.State.Idle, farm.Group.CurrentState);
+	}
+
+	[Fact]
 	public void WaterGameDrawsTheTankIntoThePlotAndClosesOnATapOutside()
 	{
 		FarmScene farm = Farm();
