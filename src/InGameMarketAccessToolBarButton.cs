@@ -164,9 +164,12 @@ public class InGameMarketAccessToolBarButton : Base
         {
             MarketAccessResourceIcon icon = m_icons[iIndex];
 
-            // Reads every icon, including hidden ones, by their stored crop type, so each needs an
-            // entry in the return table.
-            SetupIcon(icon, icon.m_cropType, cropReturn[icon.m_cropType]);
+            // Reads every icon, including hidden ones, by their stored crop type; an icon whose crop
+            // type has no entry in the return table is left as it is.
+            if (cropReturn.ContainsKey(icon.m_cropType))
+            {
+                SetupIcon(icon, icon.m_cropType, cropReturn[icon.m_cropType]);
+            }
         }
     }
 
