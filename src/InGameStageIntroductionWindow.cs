@@ -261,7 +261,9 @@ public class InGameStageIntroductionWindow : Window
 		if ((Game.Instance.RotundaLocation == Global.RotundaLocation.Kenya) && (Game.Instance.RotundaStage == 0))
 		{
 			// Fake out for testing
+#if FAKE_TUTORIAL_TESTING
 			StorageManager.Instance.GetTutorialData().SetSeenTutorial( InGameTutorialManager.TutorialType.Tutorial01_MainTutorial.ToString(), false );
+#endif
 			
 			if (!StorageManager.Instance.GetTutorialData().GetSeenTutorial( InGameTutorialManager.TutorialType.Tutorial01_MainTutorial.ToString() ) &&
 				(InGameRoot.Instance.m_tutorialManager.OkToStartTutorial()))
