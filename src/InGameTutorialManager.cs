@@ -2013,7 +2013,7 @@ public class InGameTutorialManager : Base
                 // Ends as soon as there is nothing to focus, or the nitrogen button is not shown
                 // in the hierarchy. This also covers a group without a crop menu, where the focus
                 // would stay on the root.
-                if ((FocusNode == null) || ((FocusNode != null) && (FocusNode.gameObject.activeInHierarchy == false)))
+                if ((FocusNode == null) || (FocusNode == InGameRoot.Instance.gameObject) || ((FocusNode != null) && (FocusNode.gameObject.activeInHierarchy == false)))
                 {
                     endTutorial = true;
                 }
