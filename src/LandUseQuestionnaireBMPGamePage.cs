@@ -451,6 +451,8 @@ public class LandUseQuestionnaireBMPGamePage : LandUseQuestionnairePage
 		foreach( var card in m_allCards )
 		{
 			HOTween.Kill( card );
+			HOTween.Kill( card.transform );
+			HOTween.Kill( card.gameObject.GetComponent<UISprite>() );
 		}
 
 		// Waits two frames after killing the tweens before resetting the cards, so killed tweens
