@@ -244,13 +244,17 @@ public class NetworkManager : Base {
 				m_publishServiceName = ROTUNDA_SERVICE_NAME;
 				// Publishing with Bonjour waits for OnServerInitialized, so clients only find a
 				// server that is already listening.
-				Network.InitializeServer( SERVER_MAX_CONNECTIONS, ROTUNDA_SERVER_PORT, false /* No NAT Punchthrough */ );
+				if( Network.InitializeServer( SERVER_MAX_CONNECTIONS, ROTUNDA_SERVER_PORT, false /* No NAT Punchthrough */ ) != NetworkConnectionError.NoError ) {
+					m_connectionState = ConnectionState.Disconnected;
+				}
 			} break;
 			
 		case ConnectionType.ClassroomSharedScreenServer: {
 				m_publishServiceType = CLASSROOM_SERVICE_TYPE;
 				m_publishServiceName = CLASSROOM_SERVICE_NAME;
-				Network.InitializeServer( SERVER_MAX_CONNECTIONS, CLASSROOM_SERVER_PORT, false /* No NAT Punchthrough */ );
+				if( Network.InitializeServer( SERVER_MAX_CONNECTIONS, CLASSROOM_SERVER_PORT, false /* No NAT Punchthrough */ ) != NetworkConnectionError.NoError ) {
+					m_connectionState = ConnectionState.Disconnected;
+				}
 			} break;
 			
 		case ConnectionType.RotundaGameClient:
