@@ -212,7 +212,8 @@ public class PieChart : Base
 
 		foreach(Slider slider in m_sliders)
 		{
-			HOTween.To(slider.m_panel, BLEND_SMOOTH_DAMPING_TIME, new TweenParms().Prop("alpha", 0.0f).Delay(delay + delayDelta).OnComplete(HideFinished, slider.m_panel.gameObject));
+			if (slider.m_panel != null)
+				HOTween.To(slider.m_panel, BLEND_SMOOTH_DAMPING_TIME, new TweenParms().Prop("alpha", 0.0f).Delay(delay + delayDelta).OnComplete(HideFinished, slider.m_panel.gameObject));
 
 			delayDelta += 0.25f;
 		}
