@@ -83,6 +83,10 @@ public class ResultsBarrelDiagramWindowRippleEffect : Base
 
 		// get ripple effects
 		m_rippleEffectInfo = ResultsRoot.Instance.GetInvestmentRippleEffectInfoForInvestmentType(investmentType);
+		if (m_rippleEffectInfo == null)
+		{
+			return;
+		}
 
 		// setup labels
 		m_positiveLabel.text = m_rippleEffectInfo.m_positiveString;
@@ -222,7 +226,7 @@ public class ResultsBarrelDiagramWindowRippleEffect : Base
 		WorldResources.TypeValuePair[] rippleEffects = contactInfo.m_extraEffects;
 		// All extra effects are stored and applied in ApplyRippleEffectsToWorldResources, even
 		// though only the first one gets an icon.
-		m_rippleEffectInfo.m_rippleEffects = contactInfo.m_extraEffects;
+		m_rippleEffectInfo.m_rippleEffects = contactInfo.m_extraEffects ?? new WorldResources.TypeValuePair[0];
 		
 		// reset all stat widgets
 		m_icons[4].m_root.SetActive(false);

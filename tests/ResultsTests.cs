@@ -252,6 +252,24 @@ public class ResultsTests : EngineTest
 		Assert.False(m_root.m_rippleEffectsTutorial.activeSelf);
 	}
 
+	// The stage data's market contacts carry no extra effects.
+	[Fact]
+	public void AMarketContactWithoutExtraEffectsGetsItsPageAndTheResultsGoOn()
+	{
+		Build(Global.RotundaLocation.Kenya, 1, Values(20000, 40, 50, 60, 70), Values(30000, 70, 80, 50, 70));
+		StorageManager.MarketContactInfoData sales = new StorageManager.MarketContactInfoData();
+		sales.m_profitPercentages.Add(0.9f);
+		sales.m_cropYields.Add(100f);
+		Location.m_marketContacts[new Market.MarketContactInfo { m_cropType = Crop.CropType.SugarCane, m_thankYouText = "Thanks" }] = sales;
+		Show();
+		WaitForContinue();
+		Continue();
+		Assert.Equal("Sugar Cane Sales", m_w.m_rippleEffectPageTemplate.m_investmentNameLabel.text);
+		WaitForContinue();
+		Continue();
+		Assert.True(m_w.m_pages[2].activeSelf);
+	}
+
 	[Fact]
 	public void SurplusContributionRaisesAResourceIsRefusedWhileProfitIsLowestAndUndoes()
 	{
