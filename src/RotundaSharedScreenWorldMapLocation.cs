@@ -227,6 +227,7 @@ public class RotundaSharedScreenWorldMapLocation : Base
         m_currentClientData = null;
         m_currentStageData = null;
 
+        HOTween.Kill(m_contentsPanel.transform);
         HOTween.To(m_contentsPanel.transform, 1.0f, new TweenParms().Prop("localScale", new Vector3(0.001f, 0.001f, 0.001f)).UpdateType(UpdateType.TimeScaleIndependentUpdate).OnComplete(HideFinished));
         HOTween.To(m_contentsPanel, 1.0f, new TweenParms().Prop("alpha", 0f).UpdateType(UpdateType.TimeScaleIndependentUpdate));
     }
