@@ -84,7 +84,7 @@ public class SlideScreen : SharedScreenBaseScreen
         {
             DirectoryInfo d = new DirectoryInfo(directory);
 
-            FileInfo[] Files = d.GetFiles("*");
+            FileInfo[] Files = d.Exists ? d.GetFiles("*") : new FileInfo[0];
 
             foreach(FileInfo file in Files) 
             {
