@@ -118,19 +118,21 @@ public class StreamedVideoPlayer : VideoPlayer
 	{	
 		if (m_movieTexture != null)
 		{
-			// This only toggles between Playing and Paused, and only the texture is paused. The
-			// AudioSource keeps playing.
+			// This only toggles between Playing and Paused, pausing the texture and the
+			// AudioSource together.
 			if (CurrentState == State.Playing)
 			{
 				CurrentState = State.Paused;
 
 				m_movieTexture.Pause();
+				GetComponent<AudioSource>().Pause();
 			}
 			else if (CurrentState == State.Paused)
 			{
 				CurrentState = State.Playing;
 				
 				m_movieTexture.Play();		
+				GetComponent<AudioSource>().UnPause();
 			}
 		}
 	}
@@ -164,7 +166,7 @@ public class StreamedVideoPlayer : VideoPlayer
 	}
 
 	/// <summary>
-	/// Unlike CleanUp, this keeps the texture and the download alive and leaves the audio playing.
+	/// Unlike CleanUp, this keeps the texture and the download alive and stops the audio.
 	/// </summary>
 	public override void StopPlayback()
 	{
@@ -174,6 +176,8 @@ public class StreamedVideoPlayer : VideoPlayer
 		{
 			m_movieTexture.Stop();
 		}
+		
+		GetComponent<AudioSource>().Stop();
 	}
 
 	// seek not currently supported
