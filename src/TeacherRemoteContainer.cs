@@ -130,9 +130,9 @@ public class TeacherRemoteContainer : Base
 						{
 							if (level2.Attribute("time") != null)
 							{
-								// float.Parse uses the current culture, so a decimal comma locale
-								// would read "1.5" differently.
-								float time = float.Parse((string)level2.Attribute("time").Value);
+								// Parsed with the invariant culture, so a decimal comma locale
+								// still reads "1.5" the same way.
+								float time = float.Parse((string)level2.Attribute("time").Value, System.Globalization.CultureInfo.InvariantCulture);
 								newButtonInfo.m_chapterTimes.Add(time);
 							}
 						}
