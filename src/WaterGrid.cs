@@ -193,10 +193,10 @@ public class WaterGrid : Base {
 			float waterLevel;
 			int index;
 			float attenuation;
-			// Starts at 2 and ends before m_yRes-1, so the four neighbours are always in range and
+			// Starts at 1 and ends before m_yRes, so the four neighbours are always in range and
 			// edge cells are never spread from.
-			for(int j = 2; j < m_yRes - 1; j++) {
-				for(int i = 2; i < m_xRes - 1; i++) {
+			for(int j = 1; j < m_yRes; j++) {
+				for(int i = 1; i < m_xRes; i++) {
 					index = ((j*(m_xRes + 1 )) + i);
 					waterLevel = m_waterLevel[index];
 					if(amount > 0.0f) {
