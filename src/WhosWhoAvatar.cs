@@ -78,6 +78,7 @@ public class WhosWhoAvatar : Base
                 // The gender value doubles as an index into m_avatars, so the array order must
                 // match the enum.
                 bool positionAvatar = ((int)m_gender == i);
+                HOTween.Kill(m_avatars[i].transform);
                 if (positionAvatar)
                 {
                     NGUITools.SetActive(m_avatars[i], true);
