@@ -95,6 +95,11 @@ public class WhosWhoQuestion : Base
 					answerButton.normalSprite = "toggle_button_idle";
 				}
 			}
+			else if (answerButton.normalSprite == "toggle_button_selected" && answerButton.gameObject.GetComponent<WhosWhoColorButtonMessage>() != null)
+			{
+				// a colour button keeps its selected sprite on revisit, so it still counts
+				++m_selectedAnswers;
+			}
 			
 			// Hover and displayed sprite are kept equal to the normal sprite so the toggle state
 			// doesn't flicker on hover.
