@@ -49,14 +49,14 @@ public class Window : Base
     }
 
     /// <summary>
-    /// Destroying any single window empties the shared stack for every window, not just its own
-    /// entry.
+    /// Destroying a window removes only its own entry from the shared stack and refreshes the
+    /// layering of the windows left.
     /// </summary>
     public override void OnDestroy()
     {
         if (m_windowStack != null)
         {
-            m_windowStack.Clear();
+            PopWindow(this);
         }
     }
 

@@ -94,6 +94,19 @@ public class WidgetTests : EngineTest
 	}
 
 	[Fact]
+	public void DestroyingAnotherWindowLeavesTheOpenOneToCloseTheBackdrop()
+	{
+		Window open = MakeWindow("Open");
+		Window other = MakeWindow("Other");
+		open.ShowWindow(true);
+		UnityEngine.Object.Destroy(other.gameObject);
+		EngineLoop.Frame();
+		Assert.True(Window.ModalWindowsActive);
+		open.HideWindow();
+		Assert.False(Backdrop.GetComponent<BoxCollider>().enabled);
+	}
+
+	[Fact]
 	public void NonModalShowLeavesTheStackAlone()
 	{
 		Window window = MakeWindow("Window");

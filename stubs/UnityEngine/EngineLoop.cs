@@ -61,8 +61,11 @@ namespace UnityEngine
 		// Destroys every object and resets time and the engine's statics (for tests).
 		public static void Reset()
 		{
-			foreach (GameObject g in Objects.ToArray())
-				if (g.transform.parent == null)
+			// Objects that an OnDestroy makes on the way (a window's backdrop, the tween runner) go
+			// in the next pass.
+			List<GameObject> roots;
+			while ((roots = Objects.Where(g => g.transform.parent == null).ToList()).Count > 0)
+				foreach (GameObject g in roots)
 					DestroyNow(g);
 			Objects.Clear();
 			s_coroutines.Clear();
