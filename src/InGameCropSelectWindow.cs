@@ -272,10 +272,10 @@ public class InGameCropSelectWindow : Window
 		AnalyticsManager.LogEventWithParameter("select_crop", "crop", cropInfo.m_name.ToLower());
 		
 		m_cropInfo = cropInfo;
-		float deltaTheEvil = InGameWorld.Instance.ModifyCropSeedCost(cropInfo.m_cost, m_worldObject)*m_worldObject.GetNumberOfObjectInGroup();
+		float seedCost = InGameWorld.Instance.ModifyCropSeedCost(cropInfo.m_cost, m_worldObject)*m_worldObject.GetNumberOfObjectInGroup();
 		// The seed cost is charged as soon as a crop is picked, before a nutrient practice is
 		// chosen.
-		InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, - deltaTheEvil);
+		InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, - seedCost);
 		
 		if (InGameRoot.Instance.m_stageAsset.m_nutrientsEnabled)
 		{
