@@ -70,8 +70,7 @@ public class FarmTests : EngineTest
 		window.CropSelected(maize.m_selectButton.gameObject);
 		Assert.Equal(10000f - 4 * 150, Value(WorldResources.ResourceType.Economic_Profit));
 
-		// Standard practice opens the nutrients game (the next issue), which plants the field when
-		// painted.
+		// Standard practice opens the nutrients game, which plants the field when painted.
 		window.HideWindow();
 		WorldObjectGroup.PlantCropField(maize.CropInfo, Crop.SoilNutrientsPractice.Standard, farm.Group);
 		Assert.Equal(10000f - 4 * 150 - 4 * 50, Value(WorldResources.ResourceType.Economic_Profit));

@@ -138,7 +138,7 @@ public class ResultsTests : EngineTest
 		return new ResultsRoot.SurplusContributionInfo { m_resourceType = type, m_nameString = type.ToString(), m_cost = cost, m_resourceValue = value };
 	}
 
-	// The scene loads: the barrels wake before the window that sets them up (G7), then the root.
+	// The scene loads: the barrels wake before the window that sets them up, then the root.
 	void Show()
 	{
 		foreach (ResultsBarrelDiagram2D b in new[] { m_w.m_page01BarrelDiagram, m_w.m_commonBarrelDiagram })
