@@ -151,12 +151,9 @@ public class InGameCropSelectWindow : Window
 
 		if( m_selectingReplenishment == ReplenishmentState.ReplenishingPhase )
 		{
-			// In replenishment the threshold becomes twice the best-practice cost of the field's
-			// crop (or the last cell's crop if the field has none), rather than the cheapest seed.
-			Crop.CropInfo replenishCrop = worldObject.GetCropInfo();
-			if (replenishCrop == null)
-				replenishCrop = m_cells[m_cells.Count-1].CropInfo;
-			lowestCropSeedPrice = (int) (InGameWorld.Instance.ModifyCropSeedCost(replenishCrop.m_costOfBestPractice, worldObject) * numberOfObjects * 2f);
+			// In replenishment the threshold becomes the replenishment charge rather than the
+			// cheapest seed.
+			lowestCropSeedPrice = ReplenishmentCost(worldObject);
 			// The "#,###" format gives an empty string for zero, so a zero cost shows as just "$".
 			m_replenishmentCostLabel.text = "$" + lowestCropSeedPrice.ToString("#,###");
 		}
@@ -219,6 +216,24 @@ public class InGameCropSelectWindow : Window
 	}
 	
 	//---Private Methods------------------------------------------------
+	private float SeedCost(Crop.CropInfo cropInfo)
+	{
+		return InGameWorld.Instance.ModifyCropSeedCost(cropInfo.m_cost, m_worldObject)*m_worldObject.GetNumberOfObjectInGroup();
+	}
+
+	/// <summary>
+	/// Twice the best-practice cost per object. It uses the field's own crop, or the last cell's
+	/// crop if the field has none.
+	/// </summary>
+	private int ReplenishmentCost(WorldObject worldObject)
+	{
+		int numberOfObjects = worldObject.GetNumberOfObjectInGroup();
+		Crop.CropInfo c = worldObject.GetCropInfo();
+		if(c == null) // When Replenishing mode is activated in the InGameTrialGardenProblem its set to none seed as 
+			c = m_cells[m_cells.Count-1].CropInfo;
+		return (int) (InGameWorld.Instance.ModifyCropSeedCost(c.m_costOfBestPractice, worldObject) * numberOfObjects * 2f);
+	}
+
 	private void FlipToNextPage()
 	{
 		float duration = 0.5f;
@@ -272,10 +287,9 @@ public class InGameCropSelectWindow : Window
 		AnalyticsManager.LogEventWithParameter("select_crop", "crop", cropInfo.m_name.ToLower());
 		
 		m_cropInfo = cropInfo;
-		float seedCost = InGameWorld.Instance.ModifyCropSeedCost(cropInfo.m_cost, m_worldObject)*m_worldObject.GetNumberOfObjectInGroup();
 		// The seed cost is charged as soon as a crop is picked, before a nutrient practice is
 		// chosen.
-		InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, - seedCost);
+		InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, - SeedCost(cropInfo));
 		
 		if (InGameRoot.Instance.m_stageAsset.m_nutrientsEnabled)
 		{
@@ -382,15 +396,7 @@ public class InGameCropSelectWindow : Window
 			AnalyticsManager.LogEventWithParameter("select_nutrients", "type", "replenishment");
 
 			// Deduct cost for replenishment
-			int numberOfObjects = m_worldObject.GetNumberOfObjectInGroup();
-			Crop.CropInfo c = m_worldObject.GetCropInfo();
-			if(c == null) // When Replenishing mode is activated in the InGameTrialGardenProblem its set to none seed as 
-				c = m_cells[m_cells.Count-1].CropInfo;
-			// Charges twice the best-practice cost per object. It uses the field's own crop, or
-			// the last cell's crop if the field has none.
-			int lowestCropSeedPrice = (int) (InGameWorld.Instance.ModifyCropSeedCost(c.m_costOfBestPractice, m_worldObject) * numberOfObjects * 2f);
-			
-			InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, - lowestCropSeedPrice);
+			InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, - ReplenishmentCost(m_worldObject));
 	
 		}// if replenishment end.
 		else
@@ -482,8 +488,7 @@ public class InGameCropSelectWindow : Window
 
 		if (m_cropInfo != null)
 		{
-			float seedCost = InGameWorld.Instance.ModifyCropSeedCost(m_cropInfo.m_cost, m_worldObject)*m_worldObject.GetNumberOfObjectInGroup();
-			InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, seedCost);
+			InGameWorld.Instance.m_worldResources.Modify(WorldResources.ResourceType.Economic_Profit, SeedCost(m_cropInfo));
 			m_cropInfo = null;
 		}
 
