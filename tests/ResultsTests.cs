@@ -74,6 +74,15 @@ public class ResultsTests : EngineTest
 
 	StorageManager.LocationData Location { get { return StorageManager.Instance.GetLocationData(Game.Instance.RotundaLocation); } }
 
+	// A sale to the contact, as the market saves it: a yield of 100 at 90% of the profit.
+	void Sold(Market.MarketContactInfo contact)
+	{
+		StorageManager.MarketContactInfoData sales = new StorageManager.MarketContactInfoData();
+		sales.m_profitPercentages.Add(0.9f);
+		sales.m_cropYields.Add(100f);
+		Location.m_marketContacts[contact] = sales;
+	}
+
 	// Boots, plays up to the end of a stage (the save's previous and current resources), changes to
 	// Results as the times-up banner does and lays the scene out inactive; Show wakes it.
 	void Build(Global.RotundaLocation location, int stage, StorageManager.WorldResourcesData previous, StorageManager.WorldResourcesData current)
@@ -216,11 +225,8 @@ public class ResultsTests : EngineTest
 		foreach (string key in new[] { "a", "b" })
 			data.GetInvestmentRippleEffectData(key, true).m_investmentType = Investment.InvestmentType.Kenya_PlantHedgerowTrees;
 		data.GetInvestmentRippleEffectData("c", true).m_investmentType = Investment.InvestmentType.Kenya_CommunityWaterWells;
-		StorageManager.MarketContactInfoData sales = new StorageManager.MarketContactInfoData();
-		sales.m_profitPercentages.Add(0.9f);
-		sales.m_cropYields.Add(100f);
-		data.m_marketContacts[new Market.MarketContactInfo { m_cropType = Crop.CropType.SugarCane, m_thankYouText = "Thanks for %X kg",
-			m_thankYouPrimaryQuantity = 2, m_extraEffects = new[] { Pair(WorldResources.ResourceType.Social_FoodProduction, 10) } }] = sales;
+		Sold(new Market.MarketContactInfo { m_cropType = Crop.CropType.SugarCane, m_thankYouText = "Thanks for %X kg",
+			m_thankYouPrimaryQuantity = 2, m_extraEffects = new[] { Pair(WorldResources.ResourceType.Social_FoodProduction, 10) } });
 		Show();
 		WaitForContinue();
 		Continue();
@@ -257,10 +263,7 @@ public class ResultsTests : EngineTest
 	public void AMarketContactWithoutExtraEffectsGetsItsPageAndTheResultsGoOn()
 	{
 		Build(Global.RotundaLocation.Kenya, 1, Values(20000, 40, 50, 60, 70), Values(30000, 70, 80, 50, 70));
-		StorageManager.MarketContactInfoData sales = new StorageManager.MarketContactInfoData();
-		sales.m_profitPercentages.Add(0.9f);
-		sales.m_cropYields.Add(100f);
-		Location.m_marketContacts[new Market.MarketContactInfo { m_cropType = Crop.CropType.SugarCane, m_thankYouText = "Thanks" }] = sales;
+		Sold(new Market.MarketContactInfo { m_cropType = Crop.CropType.SugarCane, m_thankYouText = "Thanks" });
 		Show();
 		WaitForContinue();
 		Continue();
