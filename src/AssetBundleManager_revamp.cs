@@ -225,6 +225,7 @@ public class AssetBundleManager : MonoBehaviour
 	static Dictionary<string, string>               m_downloadingErrors     = new Dictionary<string, string> ();
 	static List<AssetBundleLoadOperation>           m_inProgressOperations  = new List<AssetBundleLoadOperation> ();
 	static Dictionary<string, string[]>             m_dependencies          = new Dictionary<string, string[]> ();
+	static Dictionary<string, int>                  m_downloadingReferences = new Dictionary<string, int> ();
 
 
 	
@@ -265,7 +266,7 @@ public class AssetBundleManager : MonoBehaviour
 		// Make sure all dependencies are loaded
 		foreach (var dependency in dependencies) {
 			if (m_downloadingErrors.TryGetValue (dependency, out error))
-				return bundle;
+				return null;
             
 			// Wait all the dependent assetBundles being loaded.
 			LoadedAssetBundle dependentBundle;
@@ -356,14 +357,20 @@ public class AssetBundleManager : MonoBehaviour
 			return true;
 		}
 		
-		// A download already in flight is shared and adds no reference.
-		if (m_downloadingWWWs.ContainsKey (assetBundleName))
+		// A download already in flight is shared; its reference is added once the bundle loads.
+		if (m_downloadingWWWs.ContainsKey (assetBundleName)) {
+			int references;
+			m_downloadingReferences.TryGetValue (assetBundleName, out references);
+			m_downloadingReferences [assetBundleName] = references + 1;
 			return true;
+		}
 		
 		WWW download = null;
 		// A CRC of 0 skips the CRC check. The hash lets a cached copy with the same hash be
 		// reused.
 		string url = m_baseDownloadingURL + assetBundleName;
+		// A new download replaces the error of the last one.
+		m_downloadingErrors.Remove (assetBundleName);
 
         // For manifest assetbundle, always download it as we don't have hash for it.
         if(isLoadingAssetBundleManifest)
@@ -394,13 +401,12 @@ public class AssetBundleManager : MonoBehaviour
 			return;
 
 		// Remapped before recording, so readiness checks and unloads use the same names that were
-		// downloaded. Add throws on a name already recorded; this path runs only after a new
-		// download was started.
+		// downloaded. A bundle whose download failed and that was not unloaded is recorded again.
 		for (int i = 0; i < dependencies.Length; i++)
 			dependencies [i] = RemapVariantName (dependencies [i]);
 		
 		// Record and load all dependencies.
-		m_dependencies.Add (assetBundleName, dependencies);
+		m_dependencies [assetBundleName] = dependencies;
 
 		for (int i = 0; i < dependencies.Length; i++)
 		{
@@ -412,10 +418,11 @@ public class AssetBundleManager : MonoBehaviour
 
 	static public void UnloadAssetBundle (string assetBundleName)
 	{
-		// The bundle is released first, then every recorded dependency once, and the record is
-		// dropped.
+		// The bundle is released first; once it is unloaded (or never loaded), every recorded
+		// dependency is released once and the record is dropped.
 		UnloadAssetBundleInternal (assetBundleName);
-		UnloadDependencies (assetBundleName);
+		if (!m_loadedAssetBundles.ContainsKey (assetBundleName))
+			UnloadDependencies (assetBundleName);
 	}
 
 	static protected void UnloadDependencies (string assetBundleName)
@@ -433,10 +440,9 @@ public class AssetBundleManager : MonoBehaviour
 
 	static protected void UnloadAssetBundleInternal (string assetBundleName)
 	{
-		string error;
-		// A name with a recorded error, or whose dependencies are not all loaded, yields null and
-		// is left untouched.
-		LoadedAssetBundle bundle = GetLoadedAssetBundle (assetBundleName, out error);
+		// Read directly, so a bundle whose dependency failed or is still loading is released too.
+		LoadedAssetBundle bundle = null;
+		m_loadedAssetBundles.TryGetValue (assetBundleName, out bundle);
 		if (bundle == null)
 			return;
 
@@ -451,8 +457,8 @@ public class AssetBundleManager : MonoBehaviour
 	{
 		// Collect all the finished WWWs in local variable, remove then after foreach loop, beacause you can't remove entry when foreach on the dictionary.
 		var keysToRemove = new List<string> ();
-		// Errors are checked before isDone. A failed name stays in m_downloadingErrors, which
-		// nothing here clears.
+		// Errors are checked before isDone. A failed name stays in m_downloadingErrors until a new
+		// download of it starts.
 		foreach (var keyValue in m_downloadingWWWs) {
 			var download = keyValue.Value;
 			
@@ -466,7 +472,11 @@ public class AssetBundleManager : MonoBehaviour
 			
 			// If downloading succeeds.
 			if (download.isDone) {
-				m_loadedAssetBundles.Add (keyValue.Key, new LoadedAssetBundle (download.assetBundle));
+				LoadedAssetBundle loaded = new LoadedAssetBundle (download.assetBundle);
+				int references;
+				if (m_downloadingReferences.TryGetValue (keyValue.Key, out references))
+					loaded.m_referencedCount += references;
+				m_loadedAssetBundles.Add (keyValue.Key, loaded);
 				keysToRemove.Add (keyValue.Key);
 			}
 		}
@@ -475,6 +485,7 @@ public class AssetBundleManager : MonoBehaviour
 		foreach (var key in keysToRemove) {
 			var download = m_downloadingWWWs [key];
 			m_downloadingWWWs.Remove (key);
+			m_downloadingReferences.Remove (key);
 			download.Dispose ();
 		}
 
