@@ -252,13 +252,13 @@ public class InGameWorld : Base
 		{
 			// The queue is copied before iterating, because deserializing children can call
 			// DeserializeChildren and add to m_deserializeList, which would break a foreach over
-			// the live list. Entries added during this pass are then cleared along with the rest.
+			// the live list. Only the entries of this pass are removed; those added wait for the next.
 			System.Collections.Generic.List<GameObject> deserializeList = new System.Collections.Generic.List<GameObject>(m_deserializeList);
 			foreach (GameObject gameObject in deserializeList)
 			{
 				InternalDeserializeChildren(gameObject);
 			}
-			m_deserializeList.Clear();
+			m_deserializeList.RemoveRange(0, deserializeList.Count);
 		}
 	}
 

@@ -171,11 +171,29 @@ public class FarmTests : EngineTest
 		return investment;
 	}
 
+	// An investment whose scenery, hidden until it is bought, holds another, whose scenery holds a
+	// third.
+	static Investment[] AddInvestmentsInScenery(FarmScene farm)
+	{
+		Investment[] investments = { AddInvestment(farm), null, null };
+		for (int i = 1; i < 3; ++i)
+		{
+			GameObject scenery = FarmScene.Part<Transform>("Scenery0" + i, investments[i - 1]).gameObject;
+			scenery.SetActive(false);
+			investments[i - 1].m_objectToEnableAfterPurchase = new[] { scenery };
+			investments[i] = FarmScene.Part<Investment>("Investment0" + (i + 1), scenery.transform);
+			FarmScene.Part<MeshRenderer>("Model", investments[i]);
+			investments[i].m_prePurchaseMaterial = new Material((Shader)null);
+		}
+		return investments;
+	}
+
 	[Fact]
 	public void ABoughtInvestmentChangesTheWorldAndSurvivesASave()
 	{
 		FarmScene farm = FarmScene.Build(Global.RotundaLocation.Kenya, 1);
-		Investment investment = AddInvestment(farm);
+		Investment[] investments = AddInvestmentsInScenery(farm);
+		Investment investment = investments[0];
 		farm.Start();
 		Renderer model = investment.GetComponentInChildren<Renderer>();
 		Material ghost = model.material;
@@ -188,15 +206,23 @@ public class FarmTests : EngineTest
 		Assert.Equal(habitats + 10, Value(WorldResources.ResourceType.Environment_Habitats));
 		Assert.Equal(1.5f, InGameWorld.m_investmentProfitScale);
 		Assert.NotSame(ghost, model.material);
+		// The investments in the scenery that the first shows are bought too.
+		for (int i = 1; i < 3; ++i)
+		{
+			FarmScene.Set(confirm, "m_investment", investments[i]);
+			confirm.CloseButtonClicked(null);
+		}
 
 		InGameWorld.Instance.SaveState();
 		EngineLoop.Reset();
 		farm = FarmScene.Build(Global.RotundaLocation.Kenya, 1);
-		investment = AddInvestment(farm);
+		investments = AddInvestmentsInScenery(farm);
 		farm.Wake();
 		EngineLoop.Run(1);
-		Assert.True(investment.IsPurchased);
+		Assert.True(investments[0].IsPurchased);
 		Assert.Equal(1.5f, InGameWorld.m_investmentProfitScale);
+		// Restored scenery by scenery: the last is restored a frame after the one that shows it.
+		Assert.True(investments[2].IsPurchased);
 	}
 
 	[Fact]
